@@ -1,0 +1,1388 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Collections;
+using CsGL.OpenGL;
+using LorviRen.Symbols;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+
+namespace LorviRen.Base
+{
+	[Serializable]
+	public class CADDrawing : System.ComponentModel.Component, System.Runtime.Serialization.ISerializable, System.Runtime.Serialization.IDeserializationCallback
+	{
+		private SymbolList items = new SymbolList();
+
+		private CADLayers layers = new CADLayers();
+
+		[Browsable(false)]
+		public SymbolList Items
+		{
+			get
+			{
+				return this.items;
+			}
+		}
+		[Browsable(false)]
+		public CADLayers Layers
+		{
+			get
+			{
+				return this.layers;
+			}
+			set
+			{
+				this.layers = value;
+			}
+		}
+
+		private Color backColor = new Color(1,1,1, 1);
+		private Color selectedColor = new Color(0.5,0,0, 1);
+		private Color zeroPointColor = new Color(0.6,0,0, 1);
+		private Color mouseCursorColor = new Color(0,0,0, 0.3);
+		private Color drawPlaneColor = new Color(0.4,0.4,0.4, 0.2);
+
+		[Category("Layout")]
+		public Color BackColor
+		{
+			get
+			{
+				return this.backColor;
+			}
+			set
+			{
+				this.backColor = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		[Category("Layout")]
+		public Color SelectedColor
+		{
+			get
+			{
+				return this.selectedColor;
+			}
+			set
+			{
+				this.selectedColor = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		[Category("Layout")]
+		public Color ZeroPointColor
+		{
+			get
+			{
+				return this.zeroPointColor;
+			}
+			set
+			{
+				this.zeroPointColor = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		[Category("Layout")]
+		public Color MouseCursorColor
+		{
+			get
+			{
+				return this.mouseCursorColor;
+			}
+			set
+			{
+				this.mouseCursorColor = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		[Category("Layout")]
+		public Color DrawPlaneColor
+		{
+			get
+			{
+				return this.drawPlaneColor;
+			}
+			set
+			{
+				if (this.drawPlaneColor != value)
+				{
+					this.drawPlaneColor = new Color(value.R, value.G, value.B, 0.4);
+					this.OnDrawingChange();
+				}
+			}
+		}
+
+		private Rotation rotation = new Rotation(0, 0, 0);
+
+		[Browsable(false)]
+		public Rotation Rotation
+		{
+			get
+			{
+				return this.rotation;
+			}
+			set
+			{
+				this.rotation = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		private bool modified = false;
+
+		[Browsable(false)]
+		public bool Modified
+		{
+			get
+			{
+				return this.modified;
+			}
+			set
+			{
+				this.modified = value;
+				this.OnInvalidate();
+			}
+		}
+		
+		private int zoomFactor = 100;
+
+		[Browsable(false)]
+		public int ZoomFactor
+		{
+			get
+			{
+				return this.zoomFactor;
+			}
+			set
+			{
+				if (value > 0 && value != this.zoomFactor)
+				{
+					this.zoomFactor = value;
+					this.layers.DestroyLists();
+					this.ReInitContext();
+					this.OnDrawingChange();
+				}
+			}
+		}
+
+		private ScrollPos scrollPos = new ScrollPos(0, 0, 0);
+
+		[Browsable(false)]
+		public ScrollPos ScrollPos
+		{
+			get
+			{
+				return this.scrollPos;
+			}
+			set
+			{
+				if (!value.Equals(this.scrollPos))
+				{
+					this.scrollPos = value;
+					this.ReInitContext();
+					this.OnDrawingChange();
+				}
+			}
+		}
+
+		private double cameraOffset = -20;
+
+		[Browsable(false)]
+		public double CameraOffset
+		{
+			get
+			{
+				return this.cameraOffset;
+			}
+			set
+			{
+				this.cameraOffset = value;
+			}
+		}
+
+		private bool gridMode = false;
+
+		[Browsable(false)]
+		public bool GridMode
+		{
+			get
+			{
+				return this.gridMode;
+			}
+			set
+			{
+				this.gridMode = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		private CADGrid grid = new CADGrid();
+
+		[Category("Behavior")]
+		public CADGrid Grid
+		{
+			get
+			{
+				return this.grid;
+			}
+			set
+			{
+				this.grid = value;
+			}
+		}
+
+		private bool showZeroPoint = true;
+
+		[Category("Layout")]
+		public bool ShowZeroPoint
+		{
+			get
+			{
+				return this.showZeroPoint;
+			}
+			set
+			{
+				this.showZeroPoint = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		private bool showWorld = true;
+
+		[Category("Layout")]
+		public bool ShowWorld
+		{
+			get
+			{
+				return this.showWorld;
+			}
+			set
+			{
+				this.showWorld = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		private Range range = new Range( new Vertex(-100, -100, -100), new Vertex(100, 100, 100) );
+
+		[Category("Behavior")]
+		public Range Range
+		{
+			get
+			{
+				return this.range;
+			}
+			set
+			{
+				this.range = value;
+			}
+		}
+
+		private DrawingMode mode = DrawingMode.ortho_3D;
+
+		[Category("Behavior")]
+		public DrawingMode Mode
+		{
+			get
+			{
+				return this.mode;
+			}
+			set
+			{
+				if (this.mode != value)
+				{
+					this.mode = value;
+					switch (this.mode)
+					{
+						case DrawingMode.vertical:
+							this.drawPlaneOrientation = 0;
+							this.drawPlane = DrawingPlane.Z;
+							break;
+						case DrawingMode.horizontal:
+							this.drawPlaneOrientation = 0;
+							this.drawPlane = DrawingPlane.Y;
+							break;
+					}
+					this.ReInitContext();
+					this.OnDrawingChange();
+				}
+			}
+		}
+
+		private bool gridLock = true;
+
+		[Category("Behavior")]
+		public bool GridLock
+		{
+			get
+			{
+				return this.gridLock;
+			}
+			set
+			{
+				this.gridLock = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		private bool objectLock = true;
+
+		[Category("Behavior")]
+		public bool ObjectLock
+		{
+			get
+			{
+				return this.objectLock;
+			}
+			set
+			{
+				this.objectLock = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		private bool lighting = true;
+
+		[Category("Behavior")]
+		public bool Lighting
+		{
+			get
+			{
+				return this.lighting;
+			}
+			set
+			{
+				this.lighting = value;
+				this.OnDrawingChange();
+			}
+		}
+
+		private DrawingPlane drawPlane = DrawingPlane.Z;
+
+		[Browsable(false)]
+		public DrawingPlane DrawPlane
+		{
+			get
+			{
+				return this.drawPlane;
+			}
+			set
+			{
+				if (this.mode == DrawingMode.ortho_3D || this.mode == DrawingMode.projection_3D)
+				{
+					this.drawPlane = value;
+					this.dlWorld.DestroyList();
+					this.OnDrawingChange();
+				}
+			}
+		}
+
+		private DisplayList dlWorld = new DisplayList();
+
+		private double drawPlaneOrientation = 0;
+
+		[Browsable(false)]
+		public double DrawPlaneOrientation
+		{
+			get
+			{
+				return this.drawPlaneOrientation;
+			}
+			set
+			{
+				if (this.mode == DrawingMode.ortho_3D || this.mode == DrawingMode.projection_3D)
+				{
+					this.drawPlaneOrientation = value;
+					this.OnDrawingChange();
+				}
+			}
+		}
+
+		private ArrayList ConnectionPoints = new ArrayList();
+
+		public CADDrawing (System.Runtime.Serialization.SerializationInfo si, System.Runtime.Serialization.StreamingContext sct)
+		{
+			this.backColor = (Color)si.GetValue("backColor", typeof(Color));
+			this.cameraOffset = si.GetDouble("cameraOffset");
+			this.drawPlane = (DrawingPlane)si.GetValue("drawPlane", typeof(DrawingPlane));
+			this.drawPlaneColor = (Color)si.GetValue("drawPlaneColor", typeof(Color));
+			this.drawPlaneOrientation = si.GetDouble("drawPlaneOrientation");
+			this.grid = (CADGrid)si.GetValue("grid", typeof(CADGrid));
+			this.gridLock = si.GetBoolean("gridLock");
+			this.gridMode = si.GetBoolean("gridMode");
+			this.items = (SymbolList)si.GetValue("items", typeof(SymbolList));
+			this.layers = (CADLayers)si.GetValue("layers", typeof(CADLayers));
+			this.lighting = si.GetBoolean("lighting");
+			this.mode = (DrawingMode)si.GetValue("mode", typeof(DrawingMode));
+			this.mouseCursorColor = (Color)si.GetValue("mouseCursorColor", typeof(Color));
+			this.objectLock = si.GetBoolean("objectLock");
+			this.range = (Range)si.GetValue("range", typeof(Range));
+			this.rotation = (Rotation)si.GetValue("rotation", typeof(Rotation));
+			this.scrollPos = (ScrollPos)si.GetValue("scrollPos", typeof(ScrollPos));
+			this.selectedColor = (Color)si.GetValue("selectedColor", typeof(Color));
+			this.showZeroPoint = si.GetBoolean("showZeroPoint");
+			this.showWorld = si.GetBoolean("showWorld");
+			this.zeroPointColor = (Color)si.GetValue("zeroPointColor", typeof(Color));
+			this.zoomFactor = si.GetInt32("zoomFactor");
+		}
+
+		public void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			info.AddValue("backColor", this.backColor);
+			info.AddValue("cameraOffset", this.cameraOffset);
+			info.AddValue("drawPlane", this.drawPlane);
+			info.AddValue("drawPlaneColor", this.drawPlaneColor);
+			info.AddValue("drawPlaneOrientation", this.drawPlaneOrientation);
+			info.AddValue("grid", this.grid);
+			info.AddValue("gridLock", this.gridLock);
+			info.AddValue("gridMode", this.gridMode);
+			info.AddValue("items", this.items);
+			info.AddValue("layers", this.layers);
+			info.AddValue("lighting", this.lighting);
+			info.AddValue("mode", this.mode);
+			info.AddValue("mouseCursorColor", this.mouseCursorColor);
+			info.AddValue("objectLock", this.objectLock);
+			info.AddValue("range", this.range);
+			info.AddValue("rotation", this.rotation);
+			info.AddValue("scrollPos", this.scrollPos);
+			info.AddValue("selectedColor", this.selectedColor);
+			info.AddValue("showZeroPoint", this.showZeroPoint);
+			info.AddValue("showWorld", this.showWorld);
+			info.AddValue("zeroPointColor", this.zeroPointColor);
+			info.AddValue("zoomFactor", this.zoomFactor);
+		}
+
+		public void OnDeserialization(object sender)
+		{
+			this.items.ParentDrawing = this;
+			this.items.SymbolChange += new System.EventHandler(this.EvSymbolsChange);
+			this.items.SelectionChange += new System.EventHandler(this.EvSelectionChange);
+			this.layers.LayerChange += new System.EventHandler(this.EvLayerChange);
+			this.ReInitContext();
+		}
+
+		public event System.EventHandler DrawingChange;
+
+		public event System.EventHandler Invalidate;
+
+		public event System.EventHandler SymbolsChange;
+
+		public event System.EventHandler SelectionChange;
+
+		public event System.EventHandler LayerChange;
+
+		public virtual void OnInvalidate()
+		{
+			if (this.Invalidate != null)
+			{
+				this.Invalidate(this, new System.EventArgs());
+			}
+		}
+
+		public virtual void OnDrawingChange()
+		{
+			this.modified = true;
+			if (this.DrawingChange != null)
+			{
+				this.DrawingChange(this, new System.EventArgs());
+			}
+			this.OnInvalidate();
+		}
+
+		public void OnSymbolsChange()
+		{
+			this.CreateConnectionPoints();
+			if (this.SymbolsChange != null)
+			{
+				this.SymbolsChange(this, new System.EventArgs());
+			}
+			this.OnDrawingChange();
+		}
+
+		public void OnSelectionChange()
+		{
+			if (this.SelectionChange != null)
+			{
+				this.SelectionChange(this, new System.EventArgs());
+			}
+			this.OnInvalidate();
+		}
+
+		public void OnLayerChange()
+		{
+			this.items.ClearSelection();
+			if (this.LayerChange != null)
+			{
+				this.LayerChange(this, new System.EventArgs());
+			}
+			this.OnInvalidate();
+		}
+
+		private void EvSymbolsChange(object sender, System.EventArgs e)
+		{
+			if (sender != null && sender is LorviRen.Symbols.BaseSymbol)
+			{
+				this.layers[((LorviRen.Symbols.BaseSymbol)sender).LayerID].DisplayList.DestroyList();
+			}
+			else
+			{
+				this.layers.DestroyLists();
+			}
+			this.OnSymbolsChange();
+		}
+
+		private void EvSelectionChange(object sender, System.EventArgs e)
+		{
+			this.OnSelectionChange();
+			this.OnInvalidate();
+		}
+
+		private void EvLayerChange(object sender, System.EventArgs e)
+		{
+			this.OnLayerChange();
+		}
+
+		public CADDrawing ()
+		{
+			this.items.ParentDrawing = this;
+			this.items.SymbolChange += new System.EventHandler(this.EvSymbolsChange);
+			this.items.SelectionChange += new System.EventHandler(this.EvSelectionChange);
+			this.layers.LayerChange += new System.EventHandler(this.EvLayerChange);
+			this.layers.Add(new CADLayer("0"));
+		}
+
+		private void CreateConnectionPoints()
+		{
+			this.ConnectionPoints.Clear();
+			this.Items.GetConnectionPoints(this.ConnectionPoints, new Matrix());
+		}
+
+		private void CreateWorld()
+		{
+			this.backColor.ApplyToBackground();
+			OpenGL.glClear(16640u);
+			OpenGL.glMatrixMode(5888u);
+			OpenGL.glLoadIdentity();
+			OpenGL.glTranslated(0, 0, this.cameraOffset);
+			double num = (double)this.zoomFactor / 100.0;
+			if (this.showWorld)
+			{
+				this.DrawWorld();
+			}
+			switch (this.Mode)
+			{
+				case DrawingMode.horizontal:
+					{
+						OpenGL.glRotated(90.0, 1, 0, 0);
+						break;
+					}
+				case DrawingMode.projection_3D:
+				case DrawingMode.ortho_3D:
+					{
+						this.rotation.Apply();
+						break;
+					}
+			}
+			OpenGL.glScaled(num, num, num);
+			OpenGL.glTranslated(-this.scrollPos.X, -this.scrollPos.Y, -this.scrollPos.Z);
+		}
+
+		public void Draw(bool WithNames, CADDrawing dr)
+		{
+			if (!this.lighting)
+			{
+				OpenGL.glDisable(2896u);
+			}
+			else
+			{
+				OpenGL.glEnable(2896u);
+			}
+			OpenGL.glLineWidth(1f);
+			this.CreateWorld();
+			if (this.showZeroPoint)
+			{
+				this.DrawZeroPoint();
+			}
+			OpenGL.glPushMatrix();
+			if (this.gridMode)
+			{
+				OpenGL.glPolygonMode(1032u, 6913u);
+			}
+			else
+			{
+				OpenGL.glPolygonMode(1032u, 6914u);
+			}
+			foreach (CADLayer current in this.layers)
+			{
+				if (current.Enabled)
+				{
+					if (WithNames)
+					{
+						this.Items.Draw(WithNames, dr, current);
+					}
+					else
+					{
+						if (current.DisplayList.IsValid())
+						{
+							current.DisplayList.Call();
+						}
+						else
+						{
+							current.DisplayList.CreateList();
+							current.DisplayList.CompileAndExecute();
+							this.Items.Draw(WithNames, dr, current);
+							current.DisplayList.EndCompile();
+						}
+					}
+					OpenGL.glLineWidth(1f);
+					this.Items.DrawSelection(WithNames, dr, current);
+				}
+			}
+			OpenGL.glPopMatrix();
+			this.grid.Draw(this);
+		}
+
+		private void DrawZeroPoint()
+		{
+			double num = 0.2 / ((double)this.zoomFactor / 100.0);
+			this.zeroPointColor.Apply();
+			OpenGL.glBegin(1u);
+			switch (this.drawPlane)
+			{
+				case DrawingPlane.X:
+					OpenGL.glVertex3d(this.drawPlaneOrientation, -num, 0);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, num, 0);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, 0, -num);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, 0, num);
+					break;
+				case DrawingPlane.Y:
+					OpenGL.glVertex3d(-num, this.drawPlaneOrientation, 0);
+					OpenGL.glVertex3d( num, this.drawPlaneOrientation, 0);
+					OpenGL.glVertex3d(0, this.drawPlaneOrientation, -num);
+					OpenGL.glVertex3d(0, this.drawPlaneOrientation,  num);
+					break;
+				case DrawingPlane.Z:
+					OpenGL.glVertex3d(-num,   0, this.drawPlaneOrientation);
+					OpenGL.glVertex3d( num,   0, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(   0, -num, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(   0,  num, this.drawPlaneOrientation);
+					break;
+			}
+			OpenGL.glEnd();
+
+			OpenGL.glBegin(2u);
+			num /= 4.0;
+			switch (this.drawPlane)
+			{
+				case DrawingPlane.X:
+					OpenGL.glVertex3d(this.drawPlaneOrientation, num, num);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, -num, num);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, -num, -num);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, num, -num);
+					break;
+				case DrawingPlane.Y:
+					OpenGL.glVertex3d(num, this.drawPlaneOrientation, num);
+					OpenGL.glVertex3d(-num, this.drawPlaneOrientation, num);
+					OpenGL.glVertex3d(-num, this.drawPlaneOrientation, -num);
+					OpenGL.glVertex3d(num, this.drawPlaneOrientation, -num);
+					break;
+				case DrawingPlane.Z:
+					OpenGL.glVertex3d(num, num, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(-num, num, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(-num, -num, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(num, -num, this.drawPlaneOrientation);
+					break;
+			}
+			OpenGL.glEnd();
+		}
+
+		private void DrawWorld()
+		{
+			int[] vp = new int[4];
+			GL.glGetIntegerv(2978u, vp);
+
+			double x = -(vp[2] - vp[0])/100.0/2.0 + 0.5 + 0.2;
+			double y = -(vp[3] - vp[1])/100.0/2.0 + 0.5 + 0.2;
+
+			OpenGL.glPushMatrix();
+			OpenGL.glTranslated(x, y, 20.0);
+			switch (this.Mode)
+			{
+				case DrawingMode.horizontal:
+				{
+					OpenGL.glRotated(90.0, 1, 0, 0);
+					break;
+				}
+				case DrawingMode.projection_3D:
+				case DrawingMode.ortho_3D:
+				{
+					this.rotation.Apply();
+					break;
+				}
+			}
+			if (this.dlWorld.IsValid())
+			{
+				this.dlWorld.Call();
+			}
+			else
+			{
+				this.dlWorld.CreateList();
+				this.dlWorld.CompileAndExecute();
+				OpenGL.glTranslated(-0.25, -0.25, -0.25);
+				GLUquadric quadratic = GLU.gluNewQuadric();
+				GLU.gluQuadricNormals(quadratic, 7425u);
+
+				OpenGL.glColor3d(1, 1, 0);
+				GLU.gluSphere(quadratic, 0.04, 18, 9);
+				OpenGL.glPushMatrix();
+				OpenGL.glColor3d(0.5, 0.5, 0.5);
+				GLU.gluCylinder(quadratic, 0.02, 0.02, 0.5, 18, 3);
+				OpenGL.glRotated(90, 0, 1, 0);
+				GLU.gluCylinder(quadratic, 0.02, 0.02, 0.5, 18, 3);
+				OpenGL.glRotated(270, 1, 0, 0);
+				GLU.gluCylinder(quadratic, 0.02, 0.02, 0.5, 18, 3);
+				OpenGL.glPopMatrix();
+				OpenGL.glColor3d(1, 0, 0);
+				OpenGL.glPushMatrix();
+				OpenGL.glTranslated(0, 0, 0.5);
+				GLU.gluCylinder(quadratic, 0.04, 0, 0.1, 18, 3);
+				GLU.gluDisk(quadratic, 0, 0.04, 18, 1);
+				OpenGL.glPopMatrix();
+				OpenGL.glColor3d(0, 1, 0);
+				OpenGL.glPushMatrix();
+				OpenGL.glTranslated(0, 0.5, 0);
+				OpenGL.glRotated(270, 1, 0, 0);
+				GLU.gluCylinder(quadratic, 0.04, 0, 0.1, 18, 3);
+				GLU.gluDisk(quadratic, 0, 0.04, 18, 1);
+				OpenGL.glPopMatrix();
+				OpenGL.glColor3d(0, 0, 1);
+				OpenGL.glPushMatrix();
+				OpenGL.glTranslated(0.5, 0, 0);
+				OpenGL.glRotated(90, 0, 1, 0);
+				GLU.gluCylinder(quadratic, 0.04, 0, 0.1, 18, 3);
+				GLU.gluDisk(quadratic, 0, 0.04, 18, 1);
+				OpenGL.glPopMatrix();
+				OpenGL.glPushMatrix();
+				switch (this.drawPlane)
+				{
+					case DrawingPlane.X:
+						OpenGL.glRotated(270, 0, 1, 0);
+						break;
+					case DrawingPlane.Y:
+						OpenGL.glRotated(90, 1, 0, 0);
+						break;
+				}
+				OpenGL.glColor3d(0.3, 0.3, 0.3);
+				OpenGL.glBegin(1u);
+				for (double i = 0; i <= 0.5; i += 0.1)
+				{
+					OpenGL.glVertex3d(i, 0, 0);
+					OpenGL.glVertex3d(i, 0.5, 0);
+				}
+				for (double i = 0; i <= 0.5; i += 0.1)
+				{
+					OpenGL.glVertex3d(0, i, 0);
+					OpenGL.glVertex3d(0.5, i, 0);
+				}
+				OpenGL.glEnd();
+				OpenGL.glPopMatrix();
+
+				this.dlWorld.EndCompile();
+			}
+			OpenGL.glPopMatrix();
+		}
+
+		public void DrawMousePos(Position V)
+		{
+			OpenGL.glPushAttrib(1048575u);
+			OpenGL.glDisable(2896u);
+			OpenGL.glDisable(2929u);
+			this.mouseCursorColor.Apply();
+			OpenGL.glBegin(1u);
+			if (this.drawPlane != DrawingPlane.Z)
+			{
+				OpenGL.glVertex3d(V.X, V.Y, this.range.Point1.Z);
+				OpenGL.glVertex3d(V.X, V.Y, this.range.Point2.Z);
+			}
+			if (this.drawPlane != DrawingPlane.Y)
+			{
+				OpenGL.glVertex3d(V.X, this.range.Point1.Y, V.Z);
+				OpenGL.glVertex3d(V.X, this.range.Point2.Y, V.Z);
+			}
+			if (this.drawPlane != DrawingPlane.X)
+			{
+				OpenGL.glVertex3d(this.range.Point1.X, V.Y, V.Z);
+				OpenGL.glVertex3d(this.range.Point2.X, V.Y, V.Z);
+			}
+			OpenGL.glEnd();
+			OpenGL.glPopAttrib();
+			this.drawPlaneColor.Apply();
+			OpenGL.glBegin(9u);
+			switch (this.drawPlane)
+			{
+				case DrawingPlane.X:
+					OpenGL.glVertex3d(this.drawPlaneOrientation, this.range.Point1.Y, this.range.Point1.Z);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, this.range.Point2.Y, this.range.Point1.Z);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, this.range.Point2.Y, this.range.Point2.Z);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, this.range.Point1.Y, this.range.Point2.Z);
+					break;
+				case DrawingPlane.Y:
+					OpenGL.glVertex3d(this.range.Point1.X, this.drawPlaneOrientation, this.range.Point1.Z);
+					OpenGL.glVertex3d(this.range.Point2.X, this.drawPlaneOrientation, this.range.Point1.Z);
+					OpenGL.glVertex3d(this.range.Point2.X, this.drawPlaneOrientation, this.range.Point2.Z);
+					OpenGL.glVertex3d(this.range.Point1.X, this.drawPlaneOrientation, this.range.Point2.Z);
+					break;
+				case DrawingPlane.Z:
+					OpenGL.glVertex3d(this.range.Point1.X, this.range.Point1.Y, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(this.range.Point2.X, this.range.Point1.Y, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(this.range.Point2.X, this.range.Point2.Y, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(this.range.Point1.X, this.range.Point2.Y, this.drawPlaneOrientation);
+					break;
+			}
+			OpenGL.glEnd();
+		}
+
+		public void ReInitContext()
+		{
+			OpenGL.glMatrixMode(5889u);
+			OpenGL.glLoadIdentity();
+			this.SetPerspective();
+			OpenGL.glMatrixMode(5888u);
+			OpenGL.glLoadIdentity();
+		}
+
+		private void SetPerspective()
+		{
+			int[] vp = new int[4];
+			GL.glGetIntegerv(2978u, vp);
+			int num = vp[2] - vp[0];
+			int num2 = vp[3] - vp[1];
+			if (num == 0 || num2 == 0)
+			{
+				return;
+			}
+			double wH = (double)num / 100.0;
+			double wV = (double)num2 / 100.0;
+			switch (this.Mode)
+			{
+				case DrawingMode.projection_3D:
+					OpenGL.glFrustum(-wH / 2.0/20.0, wH / 2.0/20.0, -wV / 2.0/20.0, wV / 2.0/20.0, 1, 1000);
+					OpenGL.glDepthRange(this.range.Point1.Z, this.range.Point2.Z);
+					break;
+				case DrawingMode.ortho_3D:
+					OpenGL.glOrtho(-wH / 2.0, wH / 2.0, -wV / 2.0, wV / 2.0, this.range.Point1.Z, this.range.Point2.Z);
+					OpenGL.glDepthRange(this.range.Point1.Z, this.range.Point2.Z);
+					break;
+				case DrawingMode.vertical:
+					OpenGL.glOrtho(-wH / 2.0, wH / 2.0, -wV / 2.0, wV / 2.0, this.range.Point1.Z, this.range.Point2.Z);
+					OpenGL.glDepthRange(this.range.Point1.Z, this.range.Point2.Z);
+					break;
+				case DrawingMode.horizontal:
+					OpenGL.glOrtho(-wH / 2.0, wH / 2.0, -wV / 2.0, wV / 2.0, this.range.Point1.Z, this.range.Point2.Z);
+					OpenGL.glDepthRange(this.range.Point1.Z, this.range.Point2.Z);
+					break;
+			}
+		}
+
+		public ISymbol Hit(int x, int y, bool multiselect, bool changeSelection, int Xsensitive, int Ysensitive, bool SelectAllHits)
+		{
+			SymbolHit[] array = this.GLHit(x, y, Xsensitive, Ysensitive);
+			ISymbol symbol = null;
+			double num = 1000.0;
+			for (int i = 0; i < array.Length; i++)
+			{
+				if (array[i].Z1 < num && array[i].Names.Length != 0)
+				{
+					num = array[i].Z1;
+					if (array[i].Names.Length != 0)
+					{
+						symbol = (ISymbol)this.Items[(int)array[i].Names[0]];
+					}
+				}
+			}
+			if (changeSelection)
+			{
+				if (!multiselect)
+				{
+					if (symbol == null || !symbol.Selected)
+					{
+						this.Items.ClearSelection();
+						if (SelectAllHits)
+						{
+							for (int j = 0; j < array.Length; j++)
+							{
+								if (array[j].Names.Length != 0)
+								{
+									((ISymbol)this.Items[(int)array[j].Names[0]]).Selected = true;
+								}
+							}
+						}
+						else
+						{
+							if (symbol != null)
+							{
+								symbol.Selected = true;
+							}
+						}
+					}
+				}
+				else
+				{
+					if (SelectAllHits)
+					{
+						for (int j = 0; j < array.Length; j++)
+						{
+							if (array[j].Names.Length != 0)
+							{
+								((ISymbol)this.Items[(int)array[j].Names[0]]).Selected = true;
+							}
+						}
+					}
+					else
+					{
+						if (symbol != null)
+						{
+							symbol.Selected = !symbol.Selected;
+						}
+					}
+				}
+				this.OnSelectionChange();
+			}
+			return symbol;
+		}
+
+		private SymbolHit[] GLHit(int x, int y, int Xsensitive, int Ysensitive)
+		{
+			uint[] array = new uint[65536];
+			int num;
+			int[] vp = new int[4];
+			GL.glGetIntegerv(2978u, vp);
+			GL.glSelectBuffer(array.Length, array);
+			OpenGL.glRenderMode(7170u);
+			OpenGL.glInitNames();
+			OpenGL.glMatrixMode(5889u);
+			OpenGL.glPushMatrix();
+			OpenGL.glLoadIdentity();
+			int num2 = vp[3] - y;
+			GL.gluPickMatrix(x, num2, Xsensitive, Ysensitive, vp);
+			this.SetPerspective();
+			this.Draw(true, this);
+			OpenGL.glMatrixMode(5889u);
+			OpenGL.glPopMatrix();
+			OpenGL.glFlush();
+			num = OpenGL.glRenderMode(7168u);
+			SymbolHit[] array2 = new SymbolHit[num];
+			int num3 = -1;
+			for (int i = 0; i < num; i++)
+			{
+				SymbolHit symbolHit = new SymbolHit();
+				num3++;
+				uint num4 = array[num3];
+				num3++;
+				symbolHit.Z1 = array[num3] / 2147483647.0;
+				num3++;
+				symbolHit.Z2 = array[num3] / 2147483647.0;
+				uint[] array3 = new uint[num4];
+				for (int j = 0; (long)j < (long)((ulong)num4); j++)
+				{
+					num3++;
+					array3[j] = array[num3];
+				}
+				symbolHit.Names = array3;
+				array2[i] = symbolHit;
+			}
+			return array2;
+		}
+
+		public void InitContext()
+		{
+			OpenGL.glShadeModel(7425u);
+			OpenGL.glClearDepth(1.0);
+			OpenGL.glEnable(2929u);
+			OpenGL.glDepthFunc(515u);
+			OpenGL.glHint(3152u, 4354u);
+			OpenGL.glEnable(3042u);
+			OpenGL.glBlendFunc(770u, 771u);
+			OpenGL.glPolygonMode(1032u, 6914u);
+			OpenGL.glEnable(2977u);
+			float[] ambient = new float[]
+			{
+				0.5f,
+				0.5f,
+				0.5f,
+				1f
+			};
+			float[] diffuse = new float[]
+			{
+				1f,
+				1f,
+				1f,
+				1f
+			};
+			float[] specular = new float[]
+			{
+				0.2f,
+				0.3f,
+				0.8f,
+				1f
+			};
+			float[] position = new float[]
+			{
+				10f,
+				10f,
+				10f,
+				1f
+			};
+			GL.glLightfv(16384u, 4608u, ambient);
+			GL.glLightfv(16384u, 4609u, diffuse);
+			GL.glLightfv(16384u, 4610u, specular);
+			GL.glLightfv(16384u, 4611u, position);
+			OpenGL.glEnable(16384u);
+			OpenGL.glEnable(2903u);
+			OpenGL.glColorMaterial(1032u, 5634u);
+		}
+
+		public Position ScreenToWorld(int x, int y, double z, bool lockVertex, bool lockToPlane)
+		{
+			int[] array = new int[4];
+			double[] array2 = new double[16];
+			double[] array3 = new double[16];
+			GL.glGetIntegerv(2978u, array);
+			GL.glGetDoublev(2982u, array2);
+			GL.glGetDoublev(2983u, array3);
+			int num = array[3] - y - 1;
+			double num2 = 1.0 / (this.range.Point2.Z - this.range.Point1.Z);
+			double num3;
+			double num4;
+			double num5;
+			GL.gluUnProject(x, num, 0.5 + z * num2, array2, array3, array, out num3, out num4, out num5);
+			Position position = new Position(num3, num4, num5);
+			GL.gluUnProject(x, num, 0.5 + (z + 10.0) * num2, array2, array3, array, out num3, out num4, out num5);
+			Position position2 = new Position(num3, num4, num5);
+			if (lockToPlane)
+			{
+				double num6 = position.Z - position2.Z;
+				double num7 = position.Y - position2.Y;
+				double num8 = position.X - position2.X;
+				double num9 = 0.0;
+				bool flag = true;
+				switch (this.drawPlane)
+				{
+					case DrawingPlane.X:
+						if (num8 != 0.0)
+						{
+							num9 = (position.X - this.DrawPlaneOrientation)/num8;
+						}
+						else
+						{
+							flag = false;
+						}
+						break;
+					case DrawingPlane.Y:
+						if (num7 != 0.0)
+						{
+							num9 = (position.Y - this.DrawPlaneOrientation) / num7;
+						}
+						else
+						{
+							flag = false;
+						}
+						break;
+					case DrawingPlane.Z:
+						if (num6 != 0.0)
+						{
+							num9 = (position.Z - this.DrawPlaneOrientation) / num6;
+						}
+						else
+						{
+							flag = false;
+						}
+						break;
+				}
+				if (flag)
+				{
+					position = new Position(position.X - num8*num9, position.Y - num7*num9, position.Z - num6*num9);
+				}
+				else
+				{
+					position = new Position(0, 0, 0);
+				}
+			}
+			if (lockVertex)
+			{
+				position = new Position(this.LockVertex(position));
+			}
+			if (!this.IsValidVertex(position))
+			{
+				return null;
+			}
+			return position;
+		}
+
+		public bool IsValidVertex(Position V)
+		{
+			return V.X >= this.range.Point1.X && V.X <= this.range.Point2.X && V.Y >= this.range.Point1.Y && V.Y <= this.range.Point2.Y && V.Z >= this.range.Point1.Z && V.Z <= this.range.Point2.Z;
+		}
+
+		public Vertex LockVertex(Vertex V)
+		{
+			Vertex vertex;
+			if (this.gridLock)
+			{
+				vertex = this.grid.LockVertex(V);
+			}
+			else
+			{
+				vertex = new Vertex(V);
+			}
+			if (this.objectLock)
+			{
+				double num = V.distance(vertex);
+				foreach (Vertex vertex2 in this.ConnectionPoints)
+				{
+					double num2 = V.distance(vertex2);
+					if (num2 < num)
+					{
+						vertex = vertex2;
+						num = num2;
+					}
+				}
+			}
+			return vertex;
+		}
+
+		public void SaveToFile(string FileName)
+		{
+			FileStream fileStream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
+			this.SaveToStream(fileStream);
+			fileStream.Close();
+		}
+
+		public void SaveToStream(Stream S)
+		{
+			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			binaryFormatter.Serialize(S, this);
+		}
+
+		public static CADDrawing LoadFromFile(string FileName)
+		{
+			FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+			CADDrawing result = CADDrawing.LoadFromStream(fileStream);
+			fileStream.Close();
+			return result;
+		}
+
+		public static CADDrawing LoadFromStream(Stream S)
+		{
+			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			return (CADDrawing)binaryFormatter.Deserialize(S);
+		}
+
+		public void SaveItemsToFile(string FileName)
+		{
+			FileStream fileStream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
+			this.SaveItemsToStream(fileStream);
+			fileStream.Close();
+		}
+
+		public void SaveItemsToStream(Stream S)
+		{
+			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			binaryFormatter.Serialize(S, this.Items);
+		}
+
+		public void LoadItemsFromFile(string FileName)
+		{
+			FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+			this.LoadItemsFromStream(fileStream);
+			fileStream.Close();
+		}
+
+		public void LoadItemsFromStream(Stream S)
+		{
+			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			this.items = (SymbolList)binaryFormatter.Deserialize(S);
+			this.items.ParentDrawing = this;
+			this.items.SymbolChange += new System.EventHandler(this.EvSymbolsChange);
+			this.items.SelectionChange += new System.EventHandler(this.EvSelectionChange);
+			foreach (object current in this.items)
+			{
+				((ISymbol)current).LayerID = this.layers.ActiveLayer.Id;
+			}
+			this.OnSymbolsChange();
+		}
+
+		public static ISymbol InsertFromFile(string FileName)
+		{
+			FileInfo fileInfo = new FileInfo(FileName);
+			if (fileInfo.Exists)
+			{
+				FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+				ISymbol result = CADDrawing.InsertFromStream(fileStream);
+				fileStream.Close();
+				result.Name = fileInfo.Name.Substring(0, fileInfo.Name.Length - fileInfo.Extension.Length);
+				return result;
+			}
+			return null;
+		}
+
+		public static ISymbol InsertFromStream(Stream S)
+		{
+			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			Symbol symbol = new Symbol();
+			symbol.Items = (SymbolList)binaryFormatter.Deserialize(S);
+			return symbol;
+		}
+
+		public void Copy()
+		{
+			if (this.Items.SelectedCount > 0)
+			{
+				DataObject dataObject = new DataObject();
+				dataObject.SetData(DataFormats.GetFormat(typeof(ArrayList).FullName).Name, true, this.Items.SelectedItems);
+				Clipboard.SetDataObject(dataObject);
+			}
+		}
+
+		public void Paste()
+		{
+			IDataObject dataObject = Clipboard.GetDataObject();
+			if (dataObject.GetDataPresent(DataFormats.GetFormat(typeof(ArrayList).FullName).Name))
+			{
+				ArrayList arrayList = (ArrayList)dataObject.GetData(DataFormats.GetFormat(typeof(ArrayList).FullName).Name);
+				if (arrayList != null)
+				{
+					double num = 100.0/zoomFactor;
+					Vertex vertex = new Vertex(0,0,0);
+					switch (drawPlane)
+					{
+						case DrawingPlane.X:
+							vertex = new Vertex(0, num, num);
+							break;
+						case DrawingPlane.Y:
+							vertex = new Vertex(num, 0, num);
+							break;
+						case DrawingPlane.Z:
+							vertex = new Vertex(num, num, 0);
+							break;
+					}
+					vertex = LockVertex(vertex);
+					foreach (ISymbol item in arrayList)
+					{
+						item.Move(vertex);
+						item.Selected = true;
+					}
+					Items.ClearSelection();
+					Items.AddSymbols(arrayList);
+				}
+			}
+		}
+
+		public void Cut()
+		{
+			this.Copy();
+			this.Items.DeleteSelected();
+		}
+
+		public void SwitchDrawPlane(Position V)
+		{
+			this.SwitchDrawPlane();
+			switch (this.DrawPlane)
+			{
+				case DrawingPlane.X:
+					this.DrawPlaneOrientation = V.X;
+					break;
+				case DrawingPlane.Y:
+					this.DrawPlaneOrientation = V.Y;
+					break;
+				case DrawingPlane.Z:
+					this.DrawPlaneOrientation = V.Z;
+					break;
+			}
+		}
+
+		public void SwitchDrawPlane()
+		{
+			switch (this.drawPlane)
+			{
+				case DrawingPlane.X:
+					this.DrawPlane = DrawingPlane.Z;
+					break;
+				case DrawingPlane.Y:
+					this.DrawPlane = DrawingPlane.X;
+					break;
+				case DrawingPlane.Z:
+					this.DrawPlane = DrawingPlane.Y;
+					break;
+			}
+		}
+
+		public void MoveDrawPlane(int x)
+		{
+			switch (this.drawPlane)
+			{
+				case DrawingPlane.X:
+					this.DrawPlaneOrientation += x*grid.X;
+					break;
+				case DrawingPlane.Y:
+					this.DrawPlaneOrientation += x*grid.Y;
+					break;
+				case DrawingPlane.Z:
+					this.DrawPlaneOrientation += x*grid.Z;
+					break;
+			}
+		}
+
+		public void GotoFront()
+		{
+			this.Rotation = new Rotation(0, 0, 0);
+			this.DrawPlane = DrawingPlane.Z;
+			this.dlWorld.DestroyList();
+		}
+
+		public void GotoRear()
+		{
+			this.Rotation = new Rotation(0, 180, 0);
+			this.DrawPlane = DrawingPlane.Z;
+			this.dlWorld.DestroyList();
+		}
+
+		public void GotoLeft()
+		{
+			this.Rotation = new Rotation(0, 90, 0);
+			this.DrawPlane = DrawingPlane.X;
+			this.dlWorld.DestroyList();
+		}
+
+		public void GotoRight()
+		{
+			this.Rotation = new Rotation(0, -90, 0);
+			this.DrawPlane = DrawingPlane.X;
+			this.dlWorld.DestroyList();
+		}
+		public void GotoTop()
+		{
+			this.Rotation = new Rotation(90, 0, 0);
+			this.DrawPlane = DrawingPlane.Y;
+			this.dlWorld.DestroyList();
+		}
+		public void GotoBottom()
+		{
+			this.Rotation = new Rotation(-90, 0, 0);
+			this.DrawPlane = DrawingPlane.Y;
+			this.dlWorld.DestroyList();
+		}
+		public void GotoIsometry()
+		{
+			this.Rotation = new Rotation(40, -40, 0);
+			this.DrawPlane = DrawingPlane.Z;
+			this.dlWorld.DestroyList();
+		}
+	}
+}
