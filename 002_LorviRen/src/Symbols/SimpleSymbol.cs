@@ -33,7 +33,7 @@ namespace LorviRen.Symbols
 		{
 			// Marker arm length is 10 divided by the zoom factor, so the cross keeps the same
 			// on-screen size at any zoom; at zoom 2 each arm reaches 5 units from the origin.
-			double size = 10 / dr.ZoomFactor;
+			double size = 10.0 / dr.ZoomFactor;
 			// Saving the color buffer bits lets glPopAttrib restore the current color changed by
 			// the two glColor3d calls below.
 			OpenGL.glPushAttrib(OpenGL.GL_COLOR_BUFFER_BIT);
