@@ -101,21 +101,20 @@ namespace BauteilEditor.Controls
         /// </summary>
         private void LoadGraphic(Graphic graphic)
         {
-            // The canvas names its vertical values TA_LEFT and TA_RIGHT for top and bottom. This
-            // must stay the exact inverse of the static MapVert. An unknown value throws and stops
+            // This must stay the exact inverse of the static MapVert. An unknown value throws and stops
             // the load partway through.
             LorviRen.Symbols.TwoD.VertTextAlign MapVert(VertTextAlign align)
             {
                 switch (align)
                 {
                     case VertTextAlign.Top:
-                        return LorviRen.Symbols.TwoD.VertTextAlign.TA_LEFT;
+                        return LorviRen.Symbols.TwoD.VertTextAlign.top;
                     case VertTextAlign.Middle:
-                        return LorviRen.Symbols.TwoD.VertTextAlign.TA_MID;
+                        return LorviRen.Symbols.TwoD.VertTextAlign.center;
                     case VertTextAlign.Bottom:
-                        return LorviRen.Symbols.TwoD.VertTextAlign.TA_RIGHT;
+                        return LorviRen.Symbols.TwoD.VertTextAlign.bottom;
                     case VertTextAlign.Baseline:
-                        return LorviRen.Symbols.TwoD.VertTextAlign.TA_BASE_LINE;
+                        return LorviRen.Symbols.TwoD.VertTextAlign.baseLine;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(align), align, null);
                 }
@@ -126,11 +125,11 @@ namespace BauteilEditor.Controls
                 switch (align)
                 {
                     case HorzTextAlign.Left:
-                        return LorviRen.Symbols.TwoD.HorzTextAlign.TA_LEFT;
+                        return LorviRen.Symbols.TwoD.HorzTextAlign.left;
                     case HorzTextAlign.Middle:
-                        return LorviRen.Symbols.TwoD.HorzTextAlign.TA_CENTER;
+                        return LorviRen.Symbols.TwoD.HorzTextAlign.center;
                     case HorzTextAlign.Right:
-                        return LorviRen.Symbols.TwoD.HorzTextAlign.TA_RIGHT;
+                        return LorviRen.Symbols.TwoD.HorzTextAlign.right;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(align), align, null);
                 }
@@ -189,14 +188,14 @@ namespace BauteilEditor.Controls
                 else if (connection != null)
                 {
                     // The layer list is joined with commas, and UpdateGraphic passes that string
-                    // back. Map reads the type string back, and only "IN" or "OUT" (ignoring case)
-                    // keep their direction.
+                    // back. Input and Output are written as "IN" and "OUT", the texts Map reads
+                    // back.
                     var lorviRenElement = new LorviRen.Symbols.HydConnection()
                     {
                         Id = connection.Id,
                         Position = ToPosition(connection.InsertionPoint),
                         LayerTypes = String.Join(",", connection.Layers),
-                        Type = connection.Type.ToString(),
+                        Type = connection.Type == ConnectionType.Input ? "IN" : connection.Type == ConnectionType.Output ? "OUT" : connection.Type.ToString(),
                         Visible = connection.Visible,
                         GeoCorrection = connection.GeodeticHeight,
                     };
@@ -285,8 +284,7 @@ namespace BauteilEditor.Controls
 
         private CADEditor CreateCadEditor()
         {
-            // The grid step is 0.01 on every axis. SELECT and DRAW together let the user both pick
-            // existing items and draw new ones.
+            // The grid step is 0.01 on every axis.
             var cadEditor = new CADEditor
             {
                 Drawing = new CADDrawing
@@ -295,7 +293,6 @@ namespace BauteilEditor.Controls
                     ZoomFactor = 300,
                     Grid = { X = 0.01, Y = 0.01, Z = 0.01 },
                     Lighting = true,
-                    Mode = LorviRen.Base.DrawingMode.SELECT | DrawingMode.DRAW,
                 }
             };
 
@@ -407,6 +404,10 @@ namespace BauteilEditor.Controls
                         arc.EndAngle
                     ));
                 }
+                else if (element is LorviRen.Symbols.LabelPoint labelPoint)
+                {
+                    graphicElements.Add(new Dendrit.Core.BauteilLibrary.Model.Elements.LabelPoint(ToPoint3D(labelPoint.Position)));
+                }
                 else if (element is LorviRen.Symbols.TwoD.Solid solid)
                 {
                     // The canvas solid stores its vertices relative to its position; GetVertices
@@ -449,13 +450,13 @@ namespace BauteilEditor.Controls
         {
             switch (vertTextAlign)
             {
-                case LorviRen.Symbols.TwoD.VertTextAlign.TA_LEFT:
+                case LorviRen.Symbols.TwoD.VertTextAlign.top:
                     return VertTextAlign.Top;
-                case LorviRen.Symbols.TwoD.VertTextAlign.TA_MID:
+                case LorviRen.Symbols.TwoD.VertTextAlign.center:
                     return VertTextAlign.Middle;
-                case LorviRen.Symbols.TwoD.VertTextAlign.TA_RIGHT:
+                case LorviRen.Symbols.TwoD.VertTextAlign.bottom:
                     return VertTextAlign.Bottom;
-                case LorviRen.Symbols.TwoD.VertTextAlign.TA_BASE_LINE:
+                case LorviRen.Symbols.TwoD.VertTextAlign.baseLine:
                     return VertTextAlign.Baseline;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(vertTextAlign), vertTextAlign, null);
@@ -466,11 +467,11 @@ namespace BauteilEditor.Controls
         {
             switch (horzTextAlign)
             {
-                case LorviRen.Symbols.TwoD.HorzTextAlign.TA_LEFT:
+                case LorviRen.Symbols.TwoD.HorzTextAlign.left:
                     return HorzTextAlign.Left;
-                case LorviRen.Symbols.TwoD.HorzTextAlign.TA_CENTER:
+                case LorviRen.Symbols.TwoD.HorzTextAlign.center:
                     return HorzTextAlign.Middle;
-                case LorviRen.Symbols.TwoD.HorzTextAlign.TA_RIGHT:
+                case LorviRen.Symbols.TwoD.HorzTextAlign.right:
                     return HorzTextAlign.Right;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(horzTextAlign), horzTextAlign, null);

@@ -1,12 +1,12 @@
 using BauteilEditor.Controls;
-using Dendrit.Ui.Wpf.Dialogs;
+using Talrovel.Ui.Wpf.Dialogs;
 
 namespace BauteilEditor.Controls
 {
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : DendritWindow
+    public partial class MainWindow : TalrovelWindow
     {
         public MainWindow()
         {
