@@ -72,7 +72,7 @@ namespace LorviRen.Tests
 			CADDrawing drawing = NewDrawing();
 			Insert("Basis Symbole:2D:Linie");
 			Click(At(-1.1, 0.1));
-			Assert.Equal(0, drawing.Items.Count);
+			Assert.Empty(drawing.Items);
 			Click(At(1.9, 1.1));
 			Click(At(2, -1));
 			Assert.Equal(2, drawing.Items.Count);
@@ -107,7 +107,7 @@ namespace LorviRen.Tests
 			Click(At(0, 0));
 			Click(At(2, 0));
 			Click(At(0, 0), button: 3);
-			Assert.Equal(0, drawing.Items.Count);
+			Assert.Empty(drawing.Items);
 			Click(At(0, 0));
 			Click(At(2, 0));
 			Click(At(2, 2));
