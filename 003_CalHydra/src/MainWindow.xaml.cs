@@ -133,6 +133,7 @@ namespace CalHydra
                 Settings.Default.AcceptanceWizardFirstRun = false;
                 Settings.Default.Save();
             }
+            Init();
         }
 
         #endregion
