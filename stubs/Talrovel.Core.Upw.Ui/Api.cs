@@ -2,7 +2,6 @@
 // (.upw, .chp, .calhydraResult, .raumbuch) belong to the platform and are not available here.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml;
 using Talrovel.Api.ComponentParameter;
 using Talrovel.Api.Hydraulic;
