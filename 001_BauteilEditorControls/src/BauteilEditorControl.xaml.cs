@@ -135,6 +135,23 @@ namespace BauteilEditor.Controls
                 }
             }
 
+            // The inverse of the static Map: Input and Output are written as "IN" and "OUT", the
+            // texts Map reads back.
+            string MapType(ConnectionType type)
+            {
+                switch (type)
+                {
+                    case ConnectionType.Input:
+                        return "IN";
+                    case ConnectionType.Output:
+                        return "OUT";
+                    case ConnectionType.Bidirectional:
+                        return type.ToString();
+                    default:
+                        throw new ArgumentOutOfRangeException(nameof(type), type, null);
+                }
+            }
+
             // The canvas is cleared before the null check, so a tab without a graphic shows an
             // empty canvas.
             _drawing.Items.Clear();
@@ -188,14 +205,13 @@ namespace BauteilEditor.Controls
                 else if (connection != null)
                 {
                     // The layer list is joined with commas, and UpdateGraphic passes that string
-                    // back. Input and Output are written as "IN" and "OUT", the texts Map reads
                     // back.
                     var lorviRenElement = new LorviRen.Symbols.HydConnection()
                     {
                         Id = connection.Id,
                         Position = ToPosition(connection.InsertionPoint),
                         LayerTypes = String.Join(",", connection.Layers),
-                        Type = connection.Type == ConnectionType.Input ? "IN" : connection.Type == ConnectionType.Output ? "OUT" : connection.Type.ToString(),
+                        Type = MapType(connection.Type),
                         Visible = connection.Visible,
                         GeoCorrection = connection.GeodeticHeight,
                     };
