@@ -74,12 +74,14 @@ namespace Talrovel.Core.Calculation.Ui.ControlCenter.Context
 namespace Talrovel.Core.HaustechnikToolbar
 {
 	/// <summary>
-	/// Lists the trades; the chosen one is activated.
+	/// Lists the trades; the chosen one is activated. A context chosen in code before the trades
+	/// that hold it are set is activated once they are.
 	/// </summary>
 	public class HaustechnikToolbar : ListBox
 	{
 		IEnumerable<DpniContext> _trades = Enumerable.Empty<DpniContext>();
 		DpniContext _selectedContext;
+		DpniContext _contextToActivate;
 
 		public IEnumerable<DpniContext> Trades
 		{
@@ -89,6 +91,9 @@ namespace Talrovel.Core.HaustechnikToolbar
 				_trades = value;
 				ItemsSource = value;
 				SelectedItem = _selectedContext;
+				var context = _contextToActivate;
+				_contextToActivate = null;
+				context?.OnActivate();
 			}
 		}
 
@@ -103,7 +108,14 @@ namespace Talrovel.Core.HaustechnikToolbar
 				}
 				_selectedContext = value;
 				SelectedItem = value;
-				value?.OnActivate();
+				if (_trades.Contains(value))
+				{
+					value.OnActivate();
+				}
+				else
+				{
+					_contextToActivate = value;
+				}
 			}
 		}
 

@@ -1,8 +1,10 @@
 // Stand-in for the maker's CAD view of a pipe network. The CAD system is not rebuilt: the view is
-// empty, so there is nothing to pick, select or focus.
+// empty, so there is nothing to pick, select or focus, and it takes the highlighted components
+// without drawing them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using Talrovel.Core.CadCtrl;
 using Talrovel.Core.Upw.Ui.Contracts;
@@ -34,7 +36,19 @@ namespace Talrovel.Core.Upw.Ui.CadView
 		public event EventHandler<CadSelectionChangedEventArgs> SelectionChanged;
 #pragma warning restore CS0067
 
+		public static readonly DependencyProperty HighlightedComponentsProperty = DependencyProperty.Register(
+			nameof(HighlightedComponents), typeof(IReadOnlyDictionary<string, int>), typeof(UpwCadView));
+
 		public bool AllowCadSelection { get; set; }
+
+		/// <summary>
+		/// Component id to colour as ARGB.
+		/// </summary>
+		public IReadOnlyDictionary<string, int> HighlightedComponents
+		{
+			get => (IReadOnlyDictionary<string, int>)GetValue(HighlightedComponentsProperty);
+			set => SetValue(HighlightedComponentsProperty, value);
+		}
 
 		public IEnumerable<string> GetUserWindowSelection(string firstCornerMessage, string secondCornerMessage)
 		{
