@@ -107,13 +107,37 @@ namespace LorviRen.GUI
 			}
 			this.drawing.ReInitContext();
 			this.drawing.Draw(false, this.drawing);
-			if (this.mode == EditorMode.Insert && this.editSym != null && this.picks.Count > 0 && this.mousePos3D != null)
-			{
-				this.editSym.SetVertices(this.Picks(this.mousePos3D, 1));
+			if (this.Preview())
 				this.editSym.Draw(false, this.drawing, null);
-			}
 			if (this.mousePos3D != null)
 				this.drawing.DrawMousePos(this.mousePos3D);
+		}
+
+		/// <summary>
+		/// In Insert mode after the first pick, sets the symbol to the picks and the mouse point.
+		/// </summary>
+		private bool Preview()
+		{
+			if (this.mode != EditorMode.Insert || this.editSym == null || this.picks.Count == 0 || this.mousePos3D == null)
+				return false;
+			this.editSym.SetVertices(this.Picks(this.mousePos3D, 1));
+			return true;
+		}
+
+		/// <summary>
+		/// The scroll position kept within the drawing's range, in which the editor's scroll bars
+		/// show it; the vertical bar shows -Y in the planes X and Z.
+		/// </summary>
+		private ScrollPos InRange(ScrollPos s)
+		{
+			Range r = this.drawing.Range;
+			double y = this.drawing.DrawPlane == DrawingPlane.Y ? s.Y : -Within(-s.Y, r.Point1.Y, r.Point2.Y);
+			return new ScrollPos(Within(s.X, r.Point1.X, r.Point2.X), y, Within(s.Z, r.Point1.Z, r.Point2.Z));
+		}
+
+		private static double Within(double value, double min, double max)
+		{
+			return Math.Max(min, Math.Min(max, value));
 		}
 
 		/// <summary>
@@ -147,9 +171,10 @@ namespace LorviRen.GUI
 					Position to = this.drawing.ScreenToWorld(e.X, e.Y, 0, false, true);
 					// Whole grid steps from where the drag began, as the editor's scroll bars count.
 					if (from != null && to != null)
-						this.drawing.ScrollPos = this.panScroll - new ScrollPos(this.drawing.Grid.LockVertex(to - from));
+						this.drawing.ScrollPos = this.InRange(this.panScroll - new ScrollPos(this.drawing.Grid.LockVertex(to - from)));
 				}
 				this.mousePos3D = this.WorldAt(e.X, e.Y, true);
+				this.Preview();
 			}
 			base.OnMouseMove(e);
 			this.Invalidate();
@@ -195,10 +220,10 @@ namespace LorviRen.GUI
 					this.drawing.ZoomFactor = left ? zoom * 2 : zoom / 2;
 					if (c != null)
 					{
-						// The clicked point keeps its place on the screen.
+						// The clicked point keeps its place on the screen, as far as the range allows.
 						double k = (double)zoom / this.drawing.ZoomFactor;
 						ScrollPos s = this.drawing.ScrollPos;
-						this.drawing.ScrollPos = new ScrollPos(c.X - (c.X - s.X) * k, c.Y - (c.Y - s.Y) * k, c.Z - (c.Z - s.Z) * k);
+						this.drawing.ScrollPos = this.InRange(new ScrollPos(c.X - (c.X - s.X) * k, c.Y - (c.Y - s.Y) * k, c.Z - (c.Z - s.Z) * k));
 					}
 					break;
 				case EditorMode.Pan:
