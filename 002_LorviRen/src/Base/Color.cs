@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using CsGL.OpenGL;
 
@@ -8,7 +9,7 @@ namespace LorviRen.Base
 	/// An OpenGL color, each part from 0 to 1. Two colors with the same parts are equal.
 	/// </summary>
 	[Serializable()]
-	[TypeConverter(typeof(ExpandableObjectConverter))]
+	[TypeConverter(typeof(ColorConverter))]
 	public class Color
 	{
 		private double r, g, b, a;
@@ -74,6 +75,22 @@ namespace LorviRen.Base
 		public override string ToString()
 		{
 			return string.Format("{0}; {1}; {2}; {3}", this.r, this.g, this.b, this.a);
+		}
+	}
+
+	/// <summary>
+	/// Shows a color's parts in the property editor and builds a new color from the edited ones.
+	/// </summary>
+	public class ColorConverter : ExpandableObjectConverter
+	{
+		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
+		{
+			return new Color((double)propertyValues["R"], (double)propertyValues["G"], (double)propertyValues["B"], (double)propertyValues["A"]);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using CsGL.OpenGL;
 
@@ -9,7 +10,7 @@ namespace LorviRen.Base
 	/// letter acts on points first, as in Matrix.Rotate.
 	/// </summary>
 	[Serializable()]
-	[TypeConverter(typeof(ExpandableObjectConverter))]
+	[TypeConverter(typeof(RotationConverter))]
 	public class Rotation
 	{
 		private double x, y, z;
@@ -88,7 +89,7 @@ namespace LorviRen.Base
 	/// Scale factors along X, Y and Z.
 	/// </summary>
 	[Serializable()]
-	[TypeConverter(typeof(ExpandableObjectConverter))]
+	[TypeConverter(typeof(ScaleConverter))]
 	public class Scale
 	{
 		private double x, y, z;
@@ -112,6 +113,40 @@ namespace LorviRen.Base
 		public override string ToString()
 		{
 			return string.Format("{0}; {1}; {2}", this.x, this.y, this.z);
+		}
+	}
+
+	/// <summary>
+	/// Shows a rotation's angles and order in the property editor and builds a new rotation from
+	/// the edited ones.
+	/// </summary>
+	public class RotationConverter : ExpandableObjectConverter
+	{
+		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
+		{
+			return new Rotation((double)propertyValues["X"], (double)propertyValues["Y"], (double)propertyValues["Z"],
+				(RotationOrder)propertyValues["RotationOrder"]);
+		}
+	}
+
+	/// <summary>
+	/// Shows the scale factors in the property editor and builds a new scale from the edited ones.
+	/// </summary>
+	public class ScaleConverter : ExpandableObjectConverter
+	{
+		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
+		{
+			return new Scale((double)propertyValues["X"], (double)propertyValues["Y"], (double)propertyValues["Z"]);
 		}
 	}
 

@@ -7,7 +7,7 @@ using CsGL.OpenGL;
 namespace LorviRen.Base
 {
 	/// <summary>
-	/// A point or direction in drawing units. Values never change after construction.
+	/// A point or direction in drawing units. Only Normalize changes its values.
 	/// </summary>
 	[Serializable()]
 	[TypeConverter(typeof(VertexConverter))]
@@ -87,6 +87,7 @@ namespace LorviRen.Base
 	/// The location of a symbol; Apply moves the current OpenGL matrix there.
 	/// </summary>
 	[Serializable()]
+	[TypeConverter(typeof(PositionConverter))]
 	public class Position : Vertex
 	{
 		public Position(double x, double y, double z) : base(x, y, z)
@@ -159,6 +160,22 @@ namespace LorviRen.Base
 		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
 		{
 			return new Vertex((double)propertyValues["X"], (double)propertyValues["Y"], (double)propertyValues["Z"]);
+		}
+	}
+
+	/// <summary>
+	/// Converter for positions in the property editor.
+	/// </summary>
+	public class PositionConverter : VertexConverter
+	{
+		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+		{
+			return new Position((Vertex)base.ConvertFrom(context, culture, value));
+		}
+
+		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
+		{
+			return new Position((Vertex)base.CreateInstance(context, propertyValues));
 		}
 	}
 }
