@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.IO;
 using CsGL.OpenGL;
 using LorviRen.Base;
@@ -149,6 +150,40 @@ namespace LorviRen.Tests
 			Assert.Equal("Pumpe", inserted.Name);
 			Assert.Equal(new Vertex(1, 1, 0), ((Line)inserted.Items[0]).Position);
 			Assert.Null(CADDrawing.InsertFromFile(file));
+		}
+
+		/// <summary>
+		/// Edits one part of a property as the property grid does: a new value from all parts.
+		/// </summary>
+		static void EditPart(object owner, string property, string part, object value)
+		{
+			PropertyDescriptor parent = TypeDescriptor.GetProperties(owner)[property];
+			object current = parent.GetValue(owner);
+			Assert.True(parent.Converter.GetCreateInstanceSupported(null));
+			Hashtable values = new Hashtable();
+			foreach (PropertyDescriptor p in parent.Converter.GetProperties(current))
+				values[p.Name] = p.Name == part ? value : p.GetValue(current);
+			parent.SetValue(owner, parent.Converter.CreateInstance(null, values));
+		}
+
+		[Fact]
+		public void PropertyGridEditsPositionRotationScaleAndColorOfASymbol()
+		{
+			Line line = new Line();
+			int changes = 0;
+			line.SymbolChange += (s, e) => changes++;
+			PropertyDescriptor position = TypeDescriptor.GetProperties(line)["Position"];
+			position.SetValue(line, position.Converter.ConvertFromInvariantString("1; 2; 3"));
+			EditPart(line, "Position", "Y", 5.0);
+			Assert.Equal(new Vertex(1, 5, 3), Assert.IsType<Position>(line.Position));
+			line.Rotation = new Rotation(10, 20, 30, RotationOrder.ZYX);
+			EditPart(line, "Rotation", "Z", 90.0);
+			Assert.Equal("10; 20; 90 (ZYX)", line.Rotation.ToString());
+			EditPart(line, "Scale", "X", 2.0);
+			Assert.Equal(new[] { 2.0, 1, 1 }, new[] { line.Scale.X, line.Scale.Y, line.Scale.Z });
+			EditPart(line, "Color", "G", 0.5);
+			Assert.Equal(new Color(1, 0.5, 1, 1), line.Color);
+			Assert.Equal(6, changes);
 		}
 
 		[Fact]

@@ -72,6 +72,12 @@ namespace LorviRen.Tests
 			Xdotool(string.Format("mousemove {0} {1} sleep 0.1 {2}", s.X, s.Y, click));
 		}
 
+		public static void Move(Point to)
+		{
+			Point s = Editor.Editor.PointToScreen(to);
+			Xdotool(string.Format("mousemove {0} {1}", s.X, s.Y));
+		}
+
 		public static void Drag(Point from, Point to)
 		{
 			Point a = Editor.Editor.PointToScreen(from), b = Editor.Editor.PointToScreen(to);

@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using LorviRen.Base;
 using LorviRen.GUI;
@@ -73,6 +75,8 @@ namespace LorviRen.Tests
 			Insert("Basis Symbole:2D:Linie");
 			Click(At(-1.1, 0.1));
 			Assert.Empty(drawing.Items);
+			Move(At(1.9, 0.1));
+			Assert.Equal(string.Format("Line - Length: {0:0.000}", 3.0), Editor.Controls.OfType<StatusBar>().Single().Panels[3].Text);
 			Click(At(1.9, 1.1));
 			Click(At(2, -1));
 			Assert.Equal(2, drawing.Items.Count);
@@ -140,6 +144,21 @@ namespace LorviRen.Tests
 			Click(At(1, 1));
 			Assert.Equal(new Vertex(0, 0, 0), line.Position);
 			Assert.Equal(new Vertex(1, 0, 0), line.Position1);
+
+			// Zoomed out to 3, a drag and a zoom out at the left edge would scroll past the range
+			// of the editor's scroll bars: the view stops at the drawing's edge.
+			Editor.Editor.Mode = EditorMode.ZoomInOut;
+			for (int i = 0; i < 5; i++)
+				Click(At(0, 0), button: 3);
+			Assert.Equal(3, drawing.ZoomFactor);
+			Point centre = At(0, 0);
+			Editor.Editor.Mode = EditorMode.Pan;
+			Drag(new Point(centre.X + 290, centre.Y - 250), new Point(centre.X - 290, centre.Y + 250));
+			Assert.Equal(new Vertex(100, 100, 0), drawing.ScrollPos);
+			Editor.Editor.Mode = EditorMode.ZoomInOut;
+			Click(new Point(5, centre.Y + 30), button: 3);
+			Assert.Equal(1, drawing.ZoomFactor);
+			Assert.Equal(new Vertex(100, 100, 0), drawing.ScrollPos);
 		}
 	}
 }
