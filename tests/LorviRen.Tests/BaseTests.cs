@@ -153,11 +153,13 @@ namespace LorviRen.Tests
 		}
 
 		/// <summary>
-		/// Edits one part of a property as the property grid does: a new value from all parts.
+		/// Edits a property as the property grid does: as a whole in its text, then one part, from
+		/// which a new value is built with the other parts.
 		/// </summary>
-		static void EditPart(object owner, string property, string part, object value)
+		static void Edit(object owner, string property, string text, string part, object value)
 		{
 			PropertyDescriptor parent = TypeDescriptor.GetProperties(owner)[property];
+			parent.SetValue(owner, parent.Converter.ConvertFromInvariantString(text));
 			object current = parent.GetValue(owner);
 			Assert.True(parent.Converter.GetCreateInstanceSupported(null));
 			Hashtable values = new Hashtable();
@@ -172,18 +174,15 @@ namespace LorviRen.Tests
 			Line line = new Line();
 			int changes = 0;
 			line.SymbolChange += (s, e) => changes++;
-			PropertyDescriptor position = TypeDescriptor.GetProperties(line)["Position"];
-			position.SetValue(line, position.Converter.ConvertFromInvariantString("1; 2; 3"));
-			EditPart(line, "Position", "Y", 5.0);
+			Edit(line, "Position", "1; 2; 3", "Y", 5.0);
 			Assert.Equal(new Vertex(1, 5, 3), Assert.IsType<Position>(line.Position));
-			line.Rotation = new Rotation(10, 20, 30, RotationOrder.ZYX);
-			EditPart(line, "Rotation", "Z", 90.0);
+			Edit(line, "Rotation", "10; 20; 30 (ZYX)", "Z", 90.0);
 			Assert.Equal("10; 20; 90 (ZYX)", line.Rotation.ToString());
-			EditPart(line, "Scale", "X", 2.0);
-			Assert.Equal(new[] { 2.0, 1, 1 }, new[] { line.Scale.X, line.Scale.Y, line.Scale.Z });
-			EditPart(line, "Color", "G", 0.5);
-			Assert.Equal(new Color(1, 0.5, 1, 1), line.Color);
-			Assert.Equal(6, changes);
+			Edit(line, "Scale", "2; 1; 1", "Z", 3.0);
+			Assert.Equal(new[] { 2.0, 1, 3 }, new[] { line.Scale.X, line.Scale.Y, line.Scale.Z });
+			Edit(line, "Color", "1; 0.5; 1; 1", "A", 0.5);
+			Assert.Equal(new Color(1, 0.5, 1, 0.5), line.Color);
+			Assert.Equal(8, changes);
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.Globalization;
 using CsGL.OpenGL;
 
 namespace LorviRen.Base
@@ -79,10 +80,21 @@ namespace LorviRen.Base
 	}
 
 	/// <summary>
-	/// Shows a color's parts in the property editor and builds a new color from the edited ones.
+	/// Shows a color as "r; g; b; a" in the property editor, with its parts expandable.
 	/// </summary>
 	public class ColorConverter : ExpandableObjectConverter
 	{
+		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+		{
+			return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+		}
+
+		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+		{
+			double[] c = VertexConverter.Parts((string)value, 4, culture);
+			return new Color(c[0], c[1], c[2], c[3]);
+		}
+
 		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
 		{
 			return true;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.Globalization;
 using CsGL.OpenGL;
 
 namespace LorviRen.Base
@@ -117,14 +118,17 @@ namespace LorviRen.Base
 	}
 
 	/// <summary>
-	/// Shows a rotation's angles and order in the property editor and builds a new rotation from
-	/// the edited ones.
+	/// Shows a rotation as "x; y; z (order)" in the property editor, with its parts expandable;
+	/// a text without an order turns in the order XYZ.
 	/// </summary>
-	public class RotationConverter : ExpandableObjectConverter
+	public class RotationConverter : VertexConverter
 	{
-		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
+		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
-			return true;
+			string[] text = ((string)value).Split('(');
+			Vertex v = (Vertex)base.ConvertFrom(context, culture, text[0]);
+			RotationOrder order = text.Length > 1 ? (RotationOrder)Enum.Parse(typeof(RotationOrder), text[1].TrimEnd(')', ' ')) : RotationOrder.XYZ;
+			return new Rotation(v.X, v.Y, v.Z, order);
 		}
 
 		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
@@ -135,18 +139,20 @@ namespace LorviRen.Base
 	}
 
 	/// <summary>
-	/// Shows the scale factors in the property editor and builds a new scale from the edited ones.
+	/// Shows scale factors as "x; y; z" in the property editor, with X, Y and Z expandable.
 	/// </summary>
-	public class ScaleConverter : ExpandableObjectConverter
+	public class ScaleConverter : VertexConverter
 	{
-		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
+		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
-			return true;
+			Vertex v = (Vertex)base.ConvertFrom(context, culture, value);
+			return new Scale(v.X, v.Y, v.Z);
 		}
 
 		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
 		{
-			return new Scale((double)propertyValues["X"], (double)propertyValues["Y"], (double)propertyValues["Z"]);
+			Vertex v = (Vertex)base.CreateInstance(context, propertyValues);
+			return new Scale(v.X, v.Y, v.Z);
 		}
 	}
 

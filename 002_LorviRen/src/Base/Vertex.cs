@@ -145,11 +145,19 @@ namespace LorviRen.Base
 			string s = value as string;
 			if (s == null)
 				return base.ConvertFrom(context, culture, value);
+			double[] v = Parts(s, 3, culture);
+			return new Vertex(v[0], v[1], v[2]);
+		}
+
+		/// <summary>
+		/// The numbers of a text such as "1; 2; 3", in the culture or else the current one.
+		/// </summary>
+		internal static double[] Parts(string s, int count, CultureInfo culture)
+		{
 			string[] parts = s.Split(';');
-			if (parts.Length != 3)
-				throw new FormatException("Expected x; y; z");
-			culture = culture ?? CultureInfo.CurrentCulture;
-			return new Vertex(double.Parse(parts[0], culture), double.Parse(parts[1], culture), double.Parse(parts[2], culture));
+			if (parts.Length != count)
+				throw new FormatException("Expected " + count + " numbers separated by ;");
+			return Array.ConvertAll(parts, p => double.Parse(p, culture ?? CultureInfo.CurrentCulture));
 		}
 
 		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
