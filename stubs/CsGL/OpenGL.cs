@@ -16,16 +16,11 @@ namespace CsGL.OpenGL
 		[MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] float[] weight, RPVoid outData);
 
 	/// <summary>
-	/// A GLU quadric object; freed when it is collected.
+	/// A GLU quadric object; it lives until gluDeleteQuadric.
 	/// </summary>
 	public class GLUquadric
 	{
 		internal IntPtr Handle = GL.NativeNewQuadric();
-
-		~GLUquadric()
-		{
-			GL.NativeDeleteQuadric(Handle);
-		}
 	}
 
 	/// <summary>
@@ -132,11 +127,12 @@ namespace CsGL.OpenGL
 			return result;
 		}
 
+		public const uint GLU_SMOOTH = 100000;
 		public const uint GLU_TESS_BEGIN = 100100, GLU_TESS_VERTEX = 100101, GLU_TESS_END = 100102,
 			GLU_TESS_ERROR = 100103, GLU_TESS_COMBINE = 100105;
 
 		[DllImport(Glu, EntryPoint = "gluNewQuadric")] internal static extern IntPtr NativeNewQuadric();
-		[DllImport(Glu, EntryPoint = "gluDeleteQuadric")] internal static extern void NativeDeleteQuadric(IntPtr quad);
+		[DllImport(Glu, EntryPoint = "gluDeleteQuadric")] static extern void NativeDeleteQuadric(IntPtr quad);
 		[DllImport(Glu, EntryPoint = "gluQuadricNormals")] static extern void NativeQuadricNormals(IntPtr quad, uint normal);
 		[DllImport(Glu, EntryPoint = "gluCylinder")] static extern void NativeCylinder(IntPtr quad, double baseRadius, double topRadius, double height, int slices, int stacks);
 		[DllImport(Glu, EntryPoint = "gluDisk")] static extern void NativeDisk(IntPtr quad, double inner, double outer, int slices, int loops);
@@ -155,6 +151,7 @@ namespace CsGL.OpenGL
 			out double objX, out double objY, out double objZ);
 
 		public static GLUquadric gluNewQuadric() { return new GLUquadric(); }
+		public static void gluDeleteQuadric(GLUquadric quad) { NativeDeleteQuadric(quad.Handle); }
 		public static void gluQuadricNormals(GLUquadric quad, uint normal) { NativeQuadricNormals(quad.Handle, normal); }
 		public static void gluCylinder(GLUquadric quad, double baseRadius, double topRadius, double height, int slices, int stacks) { NativeCylinder(quad.Handle, baseRadius, topRadius, height, slices, stacks); }
 		public static void gluDisk(GLUquadric quad, double inner, double outer, int slices, int loops) { NativeDisk(quad.Handle, inner, outer, slices, loops); }

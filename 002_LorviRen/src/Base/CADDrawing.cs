@@ -309,6 +309,7 @@ namespace LorviRen.Base
 							this.drawPlane = DrawingPlane.Y;
 							break;
 					}
+					this.dlWorld.DestroyList();
 					this.ReInitContext();
 					this.OnDrawingChange();
 				}
@@ -736,7 +737,7 @@ namespace LorviRen.Base
 				this.dlWorld.CompileAndExecute();
 				OpenGL.glTranslated(-0.25, -0.25, -0.25);
 				GLUquadric quadratic = GLU.gluNewQuadric();
-				GLU.gluQuadricNormals(quadratic, 7425u);
+				GLU.gluQuadricNormals(quadratic, GLU.GLU_SMOOTH);
 
 				OpenGL.glColor3d(1, 1, 0);
 				GLU.gluSphere(quadratic, 0.04, 18, 9);
@@ -768,6 +769,7 @@ namespace LorviRen.Base
 				GLU.gluCylinder(quadratic, 0.04, 0, 0.1, 18, 3);
 				GLU.gluDisk(quadratic, 0, 0.04, 18, 1);
 				OpenGL.glPopMatrix();
+				GLU.gluDeleteQuadric(quadratic);
 				OpenGL.glPushMatrix();
 				switch (this.drawPlane)
 				{

@@ -106,8 +106,8 @@ namespace LorviRen.Base
 		public void DestroyList()
 		{
 			// The name 0 is never a valid list, so after destruction a second call, or a call
-			// through Dispose, does nothing.
-			if (this.IsValid())
+			// through Dispose, does nothing. Names that were created but never compiled are freed too.
+			if (this.listBase != 0)
 			{
 				OpenGL.glDeleteLists(this.listBase, this.size);
 
@@ -122,8 +122,8 @@ namespace LorviRen.Base
 		/// </summary>
 		public bool IsValid()
 		{
-			// glIsList is true only once a name has been used by glNewList, so a list that was
-			// created but never compiled counts as invalid.
+			// Some drivers count a name as a list only once glNewList has used it; there a list that
+			// was created but never compiled counts as invalid.
 			return this.listBase != 0 && OpenGL.glIsList(this.listBase) == OpenGL.GL_TRUE;
 		}
 
@@ -207,9 +207,9 @@ namespace LorviRen.Base
 				throw new Exception("Index out of range.");
 			}
 
-			// When the list is invalid no compile is started and compileProgress stays false, so a
-			// later EndCompile throws.
-			if (this.IsValid())
+			// A list that was never created has no names, so no compile is started and
+			// compileProgress stays false, and a later EndCompile throws.
+			if (this.listBase != 0)
 			{
 				// Commands issued from here until EndCompile are recorded into this list. OpenGL
 				// does not allow nesting glNewList.

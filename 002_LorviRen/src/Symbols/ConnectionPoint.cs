@@ -69,8 +69,9 @@ namespace LorviRen.Symbols
 
 					OpenGL.glColor3d( 0.6, 0.6, 0.0 );
 					GLUquadric quad = CsGL.OpenGL.GLU.gluNewQuadric();
-					CsGL.OpenGL.GLU.gluQuadricNormals(quad, OpenGL.GL_SMOOTH);
+					CsGL.OpenGL.GLU.gluQuadricNormals(quad, CsGL.OpenGL.GLU.GLU_SMOOTH);
 					CsGL.OpenGL.GLU.gluSphere( quad, size/2, 8, 8 );
+					CsGL.OpenGL.GLU.gluDeleteQuadric( quad );
 					OpenGL.glPopAttrib();
 					}
 				#endregion

@@ -49,9 +49,10 @@ namespace LorviRen.Symbols
 
 			OpenGL.glColor3d(0.6, 0, 0);
 			GLUquadric quad = GLU.gluNewQuadric();
-			GLU.gluQuadricNormals(quad, OpenGL.GL_SMOOTH);
+			GLU.gluQuadricNormals(quad, GLU.GLU_SMOOTH);
 			// The sphere radius is half the arm length, so at zoom 2 it is 2.5 units.
 			GLU.gluSphere(quad, size / 2, 8,8);
+			GLU.gluDeleteQuadric(quad);
 			OpenGL.glPopAttrib();
 		}
 

@@ -471,6 +471,7 @@ namespace LorviRen.Symbols.ThreeD
             // method returns.
             OpenGL.glRotated(180, 0, 1, 0);
 			GLU.gluDisk(o, 0, radius, 36, 1);
+			GLU.gluDeleteQuadric(o);
 		}
 		protected override void InitValues()
 		{
@@ -582,6 +583,7 @@ namespace LorviRen.Symbols.ThreeD
 			OpenGL.glPopMatrix();
             OpenGL.glRotated(180, 0, 1, 0);
 			GLU.gluDisk(o, 0, radius1, 36, 1);
+			GLU.gluDeleteQuadric(o);
 		}
 		protected override void InitValues()
 		{
@@ -650,6 +652,7 @@ namespace LorviRen.Symbols.ThreeD
 		{
 			GLUquadric o = GLU.gluNewQuadric();
 			GLU.gluSphere(o, 0.5, 36, 18);
+			GLU.gluDeleteQuadric(o);
 		}
 
 		public override int SetVertices (Position[] p)

@@ -106,34 +106,42 @@ namespace LorviRen.Symbols.TwoD
           CsGL.OpenGL.GLU.gluTessCallback(tesselator, CsGL.OpenGL.GLU.GLU_TESS_ERROR, new CsGL.OpenGL.GLUtessErrorProc(tessError));
           CsGL.OpenGL.GLU.gluTessCallback(tesselator, CsGL.OpenGL.GLU.GLU_TESS_COMBINE, new CsGL.OpenGL.GLUtessCombineProc(tessCombine));
 
-          CsGL.OpenGL.GL.gluTessBeginPolygon(tesselator, new IntPtr(CsGL.OpenGL.GL.GL_POLYGON));
-          CsGL.OpenGL.GLU.gluTessBeginContour(tesselator);
-
-          // The origin is fed as the first contour point to match the Lines mode, which also
-          // starts at (0, 0, 0).
-          CsGL.Pointers.PDouble p1 = new CsGL.Pointers.PDouble(3);
-          p1[0] = 0;
-          p1[1] = 0;
-          p1[2] = 0;
-          CsGL.OpenGL.GL.gluTessVertex(tesselator, (IntPtr)(CsGL.Pointers.PVoid)p1, (IntPtr)(CsGL.Pointers.PVoid)p1);
-
-
-          for (int j = 0; j < V.Count; j++)
+          // The error callback throws, for example on crossing edges; the tesselator is deleted
+          // all the same.
+          try
           {
-            Vertex t = (Vertex)V[j];
+            CsGL.OpenGL.GL.gluTessBeginPolygon(tesselator, new IntPtr(CsGL.OpenGL.GL.GL_POLYGON));
+            CsGL.OpenGL.GLU.gluTessBeginContour(tesselator);
 
-            // Each point needs its own buffer: the tesselator keeps the pointers until
-            // gluTessEndPolygon, so one reused buffer would leave every vertex at the last value.
-            CsGL.Pointers.PDouble p = new CsGL.Pointers.PDouble(3);
-            p[0] = t.X;
-            p[1] = t.Y;
-            p[2] = t.Z;
-            CsGL.OpenGL.GL.gluTessVertex(tesselator, (IntPtr)(CsGL.Pointers.PVoid)p, (IntPtr)(CsGL.Pointers.PVoid)p);
+            // The origin is fed as the first contour point to match the Lines mode, which also
+            // starts at (0, 0, 0).
+            CsGL.Pointers.PDouble p1 = new CsGL.Pointers.PDouble(3);
+            p1[0] = 0;
+            p1[1] = 0;
+            p1[2] = 0;
+            CsGL.OpenGL.GL.gluTessVertex(tesselator, (IntPtr)(CsGL.Pointers.PVoid)p1, (IntPtr)(CsGL.Pointers.PVoid)p1);
+
+
+            for (int j = 0; j < V.Count; j++)
+            {
+              Vertex t = (Vertex)V[j];
+
+              // Each point needs its own buffer: the tesselator keeps the pointers until
+              // gluTessEndPolygon, so one reused buffer would leave every vertex at the last value.
+              CsGL.Pointers.PDouble p = new CsGL.Pointers.PDouble(3);
+              p[0] = t.X;
+              p[1] = t.Y;
+              p[2] = t.Z;
+              CsGL.OpenGL.GL.gluTessVertex(tesselator, (IntPtr)(CsGL.Pointers.PVoid)p, (IntPtr)(CsGL.Pointers.PVoid)p);
+            }
+
+            CsGL.OpenGL.GLU.gluTessEndContour(tesselator);
+            CsGL.OpenGL.GLU.gluTessEndPolygon(tesselator);
           }
-
-          CsGL.OpenGL.GLU.gluTessEndContour(tesselator);
-          CsGL.OpenGL.GLU.gluTessEndPolygon(tesselator);
-          CsGL.OpenGL.GLU.gluDeleteTess(tesselator);
+          finally
+          {
+            CsGL.OpenGL.GLU.gluDeleteTess(tesselator);
+          }
           break;
       }
     }
