@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using CsGL.OpenGL;
 using LorviRen.Base;
 using LorviRen.Symbols;
@@ -58,6 +60,18 @@ namespace LorviRen.Tests
 			Assert.Equal(0.3, locked.Y, 6);
 			drawing.ObjectLock = false;
 			Assert.Equal(new Vertex(1, 0, 0), drawing.LockVertex(new Vertex(1.1, 0.2, 0)));
+		}
+
+		[Fact]
+		public void CompositeSymbolRangeHoldsChildrenFarFromTheOrigin()
+		{
+			Symbol symbol = new Symbol();
+			Line line = new Line();
+			line.SetVertices(new[] { new Position(1500, -2000, 0), new Position(1600, -1900, 0) });
+			symbol.Items.Add(line);
+			Range range = symbol.GetRange();
+			Assert.Equal(new Vertex(1500, -2000, 0), range.Point1);
+			Assert.Equal(new Vertex(1600, -1900, 0), range.Point2);
 		}
 
 		[Fact]
@@ -127,11 +141,16 @@ namespace LorviRen.Tests
 		[Fact]
 		public void DrawingSurvivesSaveAndLoadAndItsItemsInsertAsOneSymbol()
 		{
-			CADDrawing drawing = new CADDrawing();
+			CADDrawing drawing = EditorHost.NewDrawing();
 			Line line = new Line();
 			line.SetVertices(new[] { new Position(1, 1, 0), new Position(3, 1, 0) });
 			line.Color = new Color(0, 1, 0);
 			drawing.Items.Add(line);
+			TextBox box = new TextBox { VertTextAlign = VertTextAlign.center, HorzTextAlign = HorzTextAlign.right };
+			drawing.Items.Add(box);
+			ConnectionPoint point = new ConnectionPoint();
+			point.Position = new Position(2.2, 0.3, 0);
+			drawing.Items.Add(point);
 			drawing.ZoomFactor = 200;
 			drawing.BackColor = new Color(0.1, 0.2, 0.3, 1);
 			string file = Path.Combine(Path.GetTempPath(), "Pumpe.cad");
@@ -143,8 +162,21 @@ namespace LorviRen.Tests
 			Assert.Equal(new Vertex(3, 1, 0), back.Position1);
 			Assert.Equal(new Color(0, 1, 0), back.Color);
 			Assert.Same(loaded, back.SymbolList.ParentDrawing);
+			TextBox boxBack = (TextBox)loaded.Items[1];
+			Assert.Equal(VertTextAlign.center, boxBack.VertTextAlign);
+			Assert.Equal(HorzTextAlign.right, boxBack.HorzTextAlign);
+			Assert.Equal(new Vertex(2.2, 0.3, 0), loaded.LockVertex(new Vertex(2.2, 0.35, 0)));
+			using (FileStream stream = File.Create(file))
+				new BinaryFormatter().Serialize(stream, new Hashtable());
+			Assert.Throws<SerializationException>(() => CADDrawing.LoadFromFile(file));
 
+			EditorHost.Editor.Editor.MakeCurrent();
+			EditorHost.Editor.Editor.glDraw();
 			drawing.SaveItemsToFile(file);
+			drawing.Items.RemoveAt(0);
+			EditorHost.Editor.Editor.glDraw();
+			drawing.LoadItemsFromFile(file);
+			Assert.False(drawing.Layers.ActiveLayer.DisplayList.IsValid());
 			Symbol inserted = (Symbol)CADDrawing.InsertFromFile(file);
 			File.Delete(file);
 			Assert.Equal("Pumpe", inserted.Name);
@@ -207,6 +239,10 @@ namespace LorviRen.Tests
 			line.Selected = true;
 			Assert.False(line.Selected);
 			Assert.False(new Line { Selected = true }.Selected);
+			drawing.Layers.Add(new CADLayer("1"));
+			drawing.Layers.RemoveAt(0);
+			line.Selected = true;
+			Assert.False(line.Selected);
 		}
 	}
 }

@@ -122,6 +122,33 @@ namespace LorviRen.Tests
 		}
 
 		[Fact]
+		public void PasteAddsMovedCopiesThatTheListFollowsOnce()
+		{
+			CADDrawing drawing = NewDrawing();
+			Line line = AddLine(drawing, 1, 1, 2, 1);
+			line.Selected = true;
+			drawing.Copy();
+			drawing.Paste();
+			Line copy = (Line)drawing.Items[1];
+			Assert.Equal(new Vertex(1, 1, 0), line.Position);
+			Assert.Equal(new Vertex(2, 2, 0), copy.Position);
+			int changes = 0;
+			drawing.SymbolsChange += (s, e) => changes++;
+			copy.Name = "Kopie";
+			Assert.Equal(1, changes);
+
+			// A symbol put in the place of another is followed instead of it.
+			Line other = new Line();
+			drawing.Items[1] = other;
+			Assert.Same(drawing.Items, other.SymbolList);
+			changes = 0;
+			copy.Name = "weg";
+			Assert.Equal(0, changes);
+			other.Name = "neu";
+			Assert.Equal(1, changes);
+		}
+
+		[Fact]
 		public void ZoomPanAndZeroPointMoveTheView()
 		{
 			CADDrawing drawing = NewDrawing();

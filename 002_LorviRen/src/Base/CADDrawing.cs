@@ -465,6 +465,7 @@ namespace LorviRen.Base
 			this.items.SymbolChange += new System.EventHandler(this.EvSymbolsChange);
 			this.items.SelectionChange += new System.EventHandler(this.EvSelectionChange);
 			this.layers.LayerChange += new System.EventHandler(this.EvLayerChange);
+			this.CreateConnectionPoints();
 			this.ReInitContext();
 		}
 
@@ -1161,9 +1162,10 @@ namespace LorviRen.Base
 
 		public void SaveToFile(string FileName)
 		{
-			FileStream fileStream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
-			this.SaveToStream(fileStream);
-			fileStream.Close();
+			using (FileStream fileStream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None))
+			{
+				this.SaveToStream(fileStream);
+			}
 		}
 
 		public void SaveToStream(Stream S)
@@ -1174,23 +1176,25 @@ namespace LorviRen.Base
 
 		public static CADDrawing LoadFromFile(string FileName)
 		{
-			FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-			CADDrawing result = CADDrawing.LoadFromStream(fileStream);
-			fileStream.Close();
-			return result;
+			using (FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+			{
+				return CADDrawing.LoadFromStream(fileStream);
+			}
 		}
 
 		public static CADDrawing LoadFromStream(Stream S)
 		{
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			binaryFormatter.Binder = new DrawingBinder();
 			return (CADDrawing)binaryFormatter.Deserialize(S);
 		}
 
 		public void SaveItemsToFile(string FileName)
 		{
-			FileStream fileStream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
-			this.SaveItemsToStream(fileStream);
-			fileStream.Close();
+			using (FileStream fileStream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None))
+			{
+				this.SaveItemsToStream(fileStream);
+			}
 		}
 
 		public void SaveItemsToStream(Stream S)
@@ -1201,14 +1205,16 @@ namespace LorviRen.Base
 
 		public void LoadItemsFromFile(string FileName)
 		{
-			FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-			this.LoadItemsFromStream(fileStream);
-			fileStream.Close();
+			using (FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+			{
+				this.LoadItemsFromStream(fileStream);
+			}
 		}
 
 		public void LoadItemsFromStream(Stream S)
 		{
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			binaryFormatter.Binder = new DrawingBinder();
 			this.items = (SymbolList)binaryFormatter.Deserialize(S);
 			this.items.ParentDrawing = this;
 			this.items.SymbolChange += new System.EventHandler(this.EvSymbolsChange);
@@ -1217,6 +1223,7 @@ namespace LorviRen.Base
 			{
 				((ISymbol)current).LayerID = this.layers.ActiveLayer.Id;
 			}
+			this.layers.DestroyLists();
 			this.OnSymbolsChange();
 		}
 
@@ -1225,9 +1232,11 @@ namespace LorviRen.Base
 			FileInfo fileInfo = new FileInfo(FileName);
 			if (fileInfo.Exists)
 			{
-				FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-				ISymbol result = CADDrawing.InsertFromStream(fileStream);
-				fileStream.Close();
+				ISymbol result;
+				using (FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+				{
+					result = CADDrawing.InsertFromStream(fileStream);
+				}
 				result.Name = fileInfo.Name.Substring(0, fileInfo.Name.Length - fileInfo.Extension.Length);
 				return result;
 			}
@@ -1237,6 +1246,7 @@ namespace LorviRen.Base
 		public static ISymbol InsertFromStream(Stream S)
 		{
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			binaryFormatter.Binder = new DrawingBinder();
 			Symbol symbol = new Symbol();
 			symbol.Items = (SymbolList)binaryFormatter.Deserialize(S);
 			return symbol;
@@ -1275,13 +1285,17 @@ namespace LorviRen.Base
 							break;
 					}
 					vertex = LockVertex(vertex);
+					// Each paste adds copies, so the copied symbols stay where they are.
+					ArrayList copies = new ArrayList();
 					foreach (ISymbol item in arrayList)
 					{
-						item.Move(vertex);
-						item.Selected = true;
+						ISymbol copy = (ISymbol)item.Clone();
+						copy.Move(vertex);
+						copy.Selected = true;
+						copies.Add(copy);
 					}
 					Items.ClearSelection();
-					Items.AddSymbols(arrayList);
+					Items.AddSymbols(copies);
 				}
 			}
 		}
@@ -1385,6 +1399,24 @@ namespace LorviRen.Base
 			this.Rotation = new Rotation(40, -40, 0);
 			this.DrawPlane = DrawingPlane.Z;
 			this.dlWorld.DestroyList();
+		}
+
+		/// <summary>
+		/// Lets a file hold only the types that a drawing is made of: this library's, the symbols
+		/// and user data of linked symbol libraries, ArrayList and Guid.
+		/// </summary>
+		private sealed class DrawingBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, true);
+				if (type.Assembly == typeof(CADDrawing).Assembly || typeof(ISymbol).IsAssignableFrom(type) ||
+					typeof(UserData).IsAssignableFrom(type) || type == typeof(ArrayList) || type == typeof(Guid))
+				{
+					return type;
+				}
+				throw new SerializationException("A drawing holds no " + typeName + ".");
+			}
 		}
 	}
 }

@@ -113,6 +113,7 @@ namespace LorviRen.Base
 			}
 			set
 			{
+				((CADLayer)this.layers[index]).LayerChange -= new EventHandler(this.EvLayerChange);
 				((CADLayer)value).LayerChange += new EventHandler(this.EvLayerChange);
 				this.layers[index] = value;
 				this.OnLayerChange();
@@ -125,6 +126,9 @@ namespace LorviRen.Base
 			{
 				((CADLayer)this.layers[index]).LayerChange -= new EventHandler(this.EvLayerChange);
 				this.layers.RemoveAt(index);
+				// The active layer keeps its place when a layer before it goes.
+				if (index < this.activeLayerIndex)
+					this.activeLayerIndex--;
 				this.OnLayerChange();
 			}
 		}
@@ -142,6 +146,9 @@ namespace LorviRen.Base
 			if (value != null)
 			{
 				((CADLayer)value).LayerChange -= new EventHandler(this.EvLayerChange);
+				int index = this.layers.IndexOf(value);
+				if (index >= 0 && index < this.activeLayerIndex)
+					this.activeLayerIndex--;
 				this.layers.Remove(value);
 				this.OnLayerChange();
 			}
@@ -154,7 +161,10 @@ namespace LorviRen.Base
 
 		public void Clear()
 		{
+			foreach(CADLayer Layer in this.layers)
+				Layer.LayerChange -= new EventHandler(this.EvLayerChange);
 			this.layers.Clear();
+			this.OnLayerChange();
 		}
 
 		public int IndexOf(object value)

@@ -167,12 +167,22 @@ namespace LorviRen.Base
 				if (index < this.Count)
 					return this.Symbols[index];
 				else
-					return -1;
+					return null;
 			}
 			set
 			{
+				// The new symbol is linked and put on the active layer as in Add, and the old one
+				// is let go.
 				if (index < this.Count)
+				{
+					this.Detach(this.Symbols[index]);
+					((ISymbol)value).SymbolList = this;
+					((ISymbol)value).SymbolChange += new EventHandler(this.EvSymbolChange);
+					((ISymbol)value).SelectionChange += new EventHandler(this.EvSelectionChange);
+					if (this.parentDrawing != null)
+						((ISymbol)value).LayerID = this.parentDrawing.Layers.ActiveLayer.Id;
 					this.Symbols[index] = value;
+				}
 				// The change event fires even when the index is at or past Count and nothing was
 				// stored.
 				this.OnSymbolChange(value, System.EventArgs.Empty);
@@ -186,6 +196,7 @@ namespace LorviRen.Base
 
 		public void  Remove(object value)
 		{
+			this.Detach(value);
 			this.Symbols.Remove(value);
 			this.OnSymbolChange(value,System.EventArgs.Empty);
 		}
@@ -198,6 +209,7 @@ namespace LorviRen.Base
 			if (this.parentDrawing != null && this.parentDrawing.Layers.ActiveLayer.ReadOnly == false ||
 				this.parentDrawing == null)
 			{
+				((ISymbol)value).SymbolList = this;
 				((ISymbol)value).SymbolChange += 
 					new EventHandler(this.EvSymbolChange);
 				((ISymbol)value).SelectionChange +=
@@ -213,6 +225,7 @@ namespace LorviRen.Base
 		{
 			// The symbol is fetched before removal so the event can carry it as sender.
 			ISymbol S = (ISymbol)this.Symbols[index];
+			this.Detach(S);
 			this.Symbols.RemoveAt(index);
 			this.OnSymbolChange(S, System.EventArgs.Empty);
 		}
@@ -242,9 +255,23 @@ namespace LorviRen.Base
 
 		public void  Clear()
 		{
+			foreach (ISymbol S in this.Symbols)
+				this.Detach(S);
 			this.Symbols.Clear();
 			// A null sender stands for a change to the whole list.
 			this.OnSymbolChange(null,System.EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Takes this list's handlers off a symbol that leaves it.
+		/// </summary>
+		private void Detach(object value)
+		{
+			if (value is ISymbol)
+			{
+				((ISymbol)value).SymbolChange -= new EventHandler(this.EvSymbolChange);
+				((ISymbol)value).SelectionChange -= new EventHandler(this.EvSelectionChange);
+			}
 		}
 
 		public int IndexOf(object value)
@@ -297,11 +324,9 @@ namespace LorviRen.Base
 		{
 			foreach(ISymbol S in Symbols)
 			{
-				S.SymbolList = this;
-				S.SymbolChange += new EventHandler(this.EvSymbolChange);
-				S.SelectionChange +=new EventHandler(this.EvSelectionChange);
-				// Every symbol in the batch goes onto the active layer, so parentDrawing must be
-				// set. Symbols refused by a read-only layer are skipped without notice.
+				// Add links and subscribes each symbol that it takes. Every symbol in the batch goes
+				// onto the active layer, so parentDrawing must be set. Symbols refused by a read-only
+				// layer are skipped without notice.
 				S.LayerID = this.parentDrawing.Layers.ActiveLayer.Id;
 				this.Add(S);
 			}

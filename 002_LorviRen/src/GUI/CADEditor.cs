@@ -239,7 +239,9 @@ namespace LorviRen.GUI
 
 				// Bar units are grid steps, truncated toward zero. For example, Y from 0 to 10
 				// with grid 0.5 gives a maximum of 20. Grid components must be nonzero. Each Value
-				// must fall within the new Minimum to Maximum range, or the setter throws.
+				// must fall within the new Minimum to Maximum range, or the setter throws. The bars
+				// only show the position here, so their handlers leave ScrollPos as it is.
+				ScrollProcess = true;
 				switch (Editor.Drawing.DrawPlane)
 				{
 					// Vertical Y is negated here, matching the negation in
@@ -269,6 +271,7 @@ namespace LorviRen.GUI
 						hScrollBar.Value = (int) (Editor.Drawing.ScrollPos.X/sx);
 						break;
 				}
+				ScrollProcess = false;
 
 				RefreshStatusBar();
 			}
@@ -278,7 +281,7 @@ namespace LorviRen.GUI
 
 		private void vScrollBar_ValueChanged(object sender, EventArgs e)
 		{
-			if (Editor.Drawing != null)
+			if (Editor.Drawing != null && !ScrollProcess)
 			{
 				ScrollProcess = true;
 				ScrollPos p = Editor.Drawing.ScrollPos;
@@ -308,7 +311,7 @@ namespace LorviRen.GUI
 
 		private void hScrollBar_ValueChanged(object sender, EventArgs e)
 		{
-			if (Editor.Drawing != null)
+			if (Editor.Drawing != null && !ScrollProcess)
 			{
 				ScrollProcess = true;
 				ScrollPos p = Editor.Drawing.ScrollPos;

@@ -191,12 +191,13 @@ namespace LorviRen.Symbols
 							{
 								if ( value != selected )
 								{
-									// Selecting needs a symbol list inside a drawing whose layer
-									// for this symbol is writable and enabled. Deselecting is
+									// Selecting needs a symbol list inside a drawing that holds
+									// this symbol's layer, writable and enabled. Deselecting is
 									// always allowed.
 									if (
 										( symbolList != null &&
 											symbolList.ParentDrawing != null &&
+											symbolList.ParentDrawing.Layers[layerID] != null &&
 											( !symbolList.ParentDrawing.Layers[layerID].ReadOnly  &&
 												symbolList.ParentDrawing.Layers[layerID].Enabled ) )
 											|| ( value == false )

@@ -58,15 +58,17 @@ namespace LorviRen.Symbols.TwoD
 			// SerializationException.
 			text =  si.GetString("text");
 			id = si.GetString("id");
+			vertTextAlign = (VertTextAlign)si.GetValue("vertTextAlign", typeof(VertTextAlign));
+			horzTextAlign = (HorzTextAlign)si.GetValue("horzTextAlign", typeof(HorzTextAlign));
 		}
 
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
 			base.GetObjectData(info, context);
-			// Alignments are not written, so a loaded box returns to bottom and the default
-			// horizontal alignment.
 			info.AddValue("text", text);
 			info.AddValue("id", id);
+			info.AddValue("vertTextAlign", vertTextAlign);
+			info.AddValue("horzTextAlign", horzTextAlign);
 		}
 
 		public override void Draw2DObject(bool withNames, CADDrawing dr)
