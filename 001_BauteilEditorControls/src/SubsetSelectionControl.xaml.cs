@@ -9,11 +9,11 @@ namespace BauteilEditor.Controls
     public partial class SubsetSelectionControl : UserControl
     {
         /// <summary>
-        /// This is registered without metadata or a change callback, so setting AvailableItems does
-        /// not refresh the list by itself.
+        /// Setting AvailableItems, or an update of its binding, reloads the list.
         /// </summary>
         public static readonly DependencyProperty AvailableItemsDependencyProperty =
-            DependencyProperty.Register(nameof(AvailableItems), typeof(string[]), typeof(SubsetSelectionControl));
+            DependencyProperty.Register(nameof(AvailableItems), typeof(string[]), typeof(SubsetSelectionControl),
+                new PropertyMetadata((d, e) => ((SubsetSelectionControl) d).ReloadItems()));
 
         public SubsetSelectionControl()
         {
@@ -32,8 +32,8 @@ namespace BauteilEditor.Controls
         }
 
         /// <summary>
-        /// The list shows the array exactly as it is when the list's DataContext changes; later
-        /// changes to AvailableItems are not picked up.
+        /// The list shows the array as it is when AvailableItems or the list's DataContext changes;
+        /// changes inside the same array are not picked up.
         /// </summary>
         private void ReloadItems()
         {
