@@ -166,6 +166,7 @@ namespace CalHydra
                         _calculationDocument_BeforeValidateRaumbuch;
                     _calculationDocument.RaumbuchAvailable -=
                         _calculationDocument_RaumbuchAvailable;
+                    _calculationDocument.ProjectDataChanged -= OnProjectDataChanged;
                 }
 
                 _calculationDocument = value;
@@ -754,9 +755,9 @@ namespace CalHydra
 
         private bool CanExportResult()
         {
-            // SelectedTrade must be set. Comparing the enum includes Calculated and every state
-            // declared after it.
-            return SelectedTrade.Dpni.ProjectState >= Talrovel.Core.Dpni.Contracts.ProjectState.Calculated;
+            // False while no trade is selected. Comparing the enum includes Calculated and every
+            // state declared after it.
+            return SelectedTrade?.Dpni.ProjectState >= Talrovel.Core.Dpni.Contracts.ProjectState.Calculated;
         }
 
         private void CheckForUpdates()
