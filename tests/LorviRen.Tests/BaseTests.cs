@@ -239,8 +239,11 @@ namespace LorviRen.Tests
 			line.Selected = true;
 			Assert.False(line.Selected);
 			Assert.False(new Line { Selected = true }.Selected);
+			drawing.Layers.ActiveLayer.ReadOnly = false;
 			drawing.Layers.Add(new CADLayer("1"));
+			line.Selected = true;
 			drawing.Layers.RemoveAt(0);
+			Assert.False(line.Selected);
 			line.Selected = true;
 			Assert.False(line.Selected);
 		}

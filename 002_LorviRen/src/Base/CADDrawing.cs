@@ -528,7 +528,8 @@ namespace LorviRen.Base
 
 		private void EvSymbolsChange(object sender, System.EventArgs e)
 		{
-			if (sender != null && sender is LorviRen.Symbols.BaseSymbol)
+			if (sender != null && sender is LorviRen.Symbols.BaseSymbol &&
+				this.layers[((LorviRen.Symbols.BaseSymbol)sender).LayerID] != null)
 			{
 				this.layers[((LorviRen.Symbols.BaseSymbol)sender).LayerID].DisplayList.DestroyList();
 			}
