@@ -34,8 +34,8 @@ namespace LorviRen.Symbols
 			// Marker arm length is 10 divided by the zoom factor, so the cross keeps the same
 			// on-screen size at any zoom; at zoom 2 each arm reaches 5 units from the origin.
 			double size = 10.0 / dr.ZoomFactor;
-			// Saving the color buffer bits lets glPopAttrib restore the current color changed by
-			// the two glColor3d calls below.
+			// The color buffer bits do not hold the current color, so the color set below stays
+			// current after glPopAttrib; the next symbol sets its own or its layer's color.
 			OpenGL.glPushAttrib(OpenGL.GL_COLOR_BUFFER_BIT);
 			OpenGL.glColor3d(0,0,0);
 			OpenGL.glBegin(OpenGL.GL_LINES);
