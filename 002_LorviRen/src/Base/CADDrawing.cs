@@ -1292,7 +1292,6 @@ namespace LorviRen.Base
 					{
 						ISymbol copy = (ISymbol)item.Clone();
 						copy.Move(vertex);
-						copy.Selected = true;
 						copies.Add(copy);
 					}
 					Items.ClearSelection();

@@ -171,16 +171,11 @@ namespace LorviRen.Base
 			}
 			set
 			{
-				// The new symbol is linked and put on the active layer as in Add, and the old one
-				// is let go.
+				// The new symbol is taken as in Add, and the old one is let go.
 				if (index < this.Count)
 				{
 					this.Detach(this.Symbols[index]);
-					((ISymbol)value).SymbolList = this;
-					((ISymbol)value).SymbolChange += new EventHandler(this.EvSymbolChange);
-					((ISymbol)value).SelectionChange += new EventHandler(this.EvSelectionChange);
-					if (this.parentDrawing != null)
-						((ISymbol)value).LayerID = this.parentDrawing.Layers.ActiveLayer.Id;
+					this.Attach(value);
 					this.Symbols[index] = value;
 				}
 				// The change event fires even when the index is at or past Count and nothing was
@@ -209,13 +204,7 @@ namespace LorviRen.Base
 			if (this.parentDrawing != null && this.parentDrawing.Layers.ActiveLayer.ReadOnly == false ||
 				this.parentDrawing == null)
 			{
-				((ISymbol)value).SymbolList = this;
-				((ISymbol)value).SymbolChange += 
-					new EventHandler(this.EvSymbolChange);
-				((ISymbol)value).SelectionChange +=
-					new EventHandler(this.EvSelectionChange);
-				if (this.parentDrawing != null)
-					((ISymbol)value).LayerID = this.parentDrawing.Layers.ActiveLayer.Id;
+				this.Attach(value);
 				this.Symbols.Insert(index, value);
 				this.OnSymbolChange(value,System.EventArgs.Empty);
 			}
@@ -239,13 +228,7 @@ namespace LorviRen.Base
 			if (this.parentDrawing != null && this.parentDrawing.Layers.ActiveLayer.ReadOnly == false ||
 				this.parentDrawing == null)
 			{
-				((ISymbol)value).SymbolList = this;
-				((ISymbol)value).SymbolChange += 
-					new EventHandler(this.EvSymbolChange);
-				((ISymbol)value).SelectionChange +=
-					new EventHandler(this.EvSelectionChange);
-				if (this.parentDrawing != null)
-					((ISymbol)value).LayerID = this.parentDrawing.Layers.ActiveLayer.Id;
+				this.Attach(value);
 				int ret = this.Symbols.Add(value);
 				this.OnSymbolChange(value, System.EventArgs.Empty);
 				return ret;
@@ -260,6 +243,21 @@ namespace LorviRen.Base
 			this.Symbols.Clear();
 			// A null sender stands for a change to the whole list.
 			this.OnSymbolChange(null,System.EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Links a symbol that this list takes, subscribes to it and, with a parent drawing, puts it
+		/// on the active layer.
+		/// </summary>
+		private void Attach(object value)
+		{
+			((ISymbol)value).SymbolList = this;
+			((ISymbol)value).SymbolChange += 
+				new EventHandler(this.EvSymbolChange);
+			((ISymbol)value).SelectionChange +=
+				new EventHandler(this.EvSelectionChange);
+			if (this.parentDrawing != null)
+				((ISymbol)value).LayerID = this.parentDrawing.Layers.ActiveLayer.Id;
 		}
 
 		/// <summary>

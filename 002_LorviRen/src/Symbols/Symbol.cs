@@ -111,8 +111,8 @@ namespace LorviRen.Symbols
 				///</returns>
 					public override Range GetRange()
 					{
-					// With no children the result has min 1000 above max -1000. The first child
-					// widens the sentinels to the whole scale, so children beyond ±1000 count too.
+					// With no children the result has min 1000 above max -1000. With children the
+					// start values span the whole scale, so children beyond ±1000 count too.
 					double minX = 1000;
 					double maxX = -1000;
 
@@ -122,17 +122,16 @@ namespace LorviRen.Symbols
 					double minZ = 1000;
 					double maxZ = -1000;
 
-					bool first = true;
+					if ( Items.Count > 0 )
+						{
+						minX = minY = minZ = double.MaxValue;
+						maxX = maxY = maxZ = double.MinValue;
+						}
+
 					foreach ( ISymbol s in Items )
 						{
 						Range r = s.GetParentRange();
 
-						if ( first )
-							{
-							minX = minY = minZ = double.MaxValue;
-							maxX = maxY = maxZ = double.MinValue;
-							first = false;
-							}
 						if ( r.Point1.X < minX )
 							minX = r.Point1.X;
 						if ( r.Point2.X > maxX )
