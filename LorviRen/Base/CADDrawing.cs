@@ -405,7 +405,7 @@ namespace LorviRen.Base
 			}
 		}
 
-		private ArrayList ConnectionPoints = new ArrayList();
+		private ArrayList connectionPoints = new ArrayList();
 
 		public CADDrawing (System.Runtime.Serialization.SerializationInfo si, System.Runtime.Serialization.StreamingContext sct)
 		{
@@ -562,18 +562,18 @@ namespace LorviRen.Base
 
 		private void CreateConnectionPoints()
 		{
-			this.ConnectionPoints.Clear();
-			this.Items.GetConnectionPoints(this.ConnectionPoints, new Matrix());
+			this.connectionPoints.Clear();
+			this.Items.GetConnectionPoints(this.connectionPoints, new Matrix());
 		}
 
 		private void CreateWorld()
 		{
 			this.backColor.ApplyToBackground();
-			OpenGL.glClear(16640u);
-			OpenGL.glMatrixMode(5888u);
+			OpenGL.glClear(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT);
+			OpenGL.glMatrixMode(OpenGL.GL_MODELVIEW);
 			OpenGL.glLoadIdentity();
 			OpenGL.glTranslated(0, 0, this.cameraOffset);
-			double num = (double)this.zoomFactor / 100.0;
+			double scale = this.zoomFactor / 100.0;
 			if (this.showWorld)
 			{
 				this.DrawWorld();
@@ -592,7 +592,7 @@ namespace LorviRen.Base
 						break;
 					}
 			}
-			OpenGL.glScaled(num, num, num);
+			OpenGL.glScaled(scale, scale, scale);
 			OpenGL.glTranslated(-this.scrollPos.X, -this.scrollPos.Y, -this.scrollPos.Z);
 		}
 
@@ -600,11 +600,11 @@ namespace LorviRen.Base
 		{
 			if (!this.lighting)
 			{
-				OpenGL.glDisable(2896u);
+				OpenGL.glDisable(OpenGL.GL_LIGHTING);
 			}
 			else
 			{
-				OpenGL.glEnable(2896u);
+				OpenGL.glEnable(OpenGL.GL_LIGHTING);
 			}
 			OpenGL.glLineWidth(1f);
 			this.CreateWorld();
@@ -615,36 +615,36 @@ namespace LorviRen.Base
 			OpenGL.glPushMatrix();
 			if (this.gridMode)
 			{
-				OpenGL.glPolygonMode(1032u, 6913u);
+				OpenGL.glPolygonMode(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_LINE);
 			}
 			else
 			{
-				OpenGL.glPolygonMode(1032u, 6914u);
+				OpenGL.glPolygonMode(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_FILL);
 			}
-			foreach (CADLayer current in this.layers)
+			foreach (CADLayer layer in this.layers)
 			{
-				if (current.Enabled)
+				if (layer.Enabled)
 				{
 					if (WithNames)
 					{
-						this.Items.Draw(WithNames, dr, current);
+						this.Items.Draw(WithNames, dr, layer);
 					}
 					else
 					{
-						if (current.DisplayList.IsValid())
+						if (layer.DisplayList.IsValid())
 						{
-							current.DisplayList.Call();
+							layer.DisplayList.Call();
 						}
 						else
 						{
-							current.DisplayList.CreateList();
-							current.DisplayList.CompileAndExecute();
-							this.Items.Draw(WithNames, dr, current);
-							current.DisplayList.EndCompile();
+							layer.DisplayList.CreateList();
+							layer.DisplayList.CompileAndExecute();
+							this.Items.Draw(WithNames, dr, layer);
+							layer.DisplayList.EndCompile();
 						}
 					}
 					OpenGL.glLineWidth(1f);
-					this.Items.DrawSelection(WithNames, dr, current);
+					this.Items.DrawSelection(WithNames, dr, layer);
 				}
 			}
 			OpenGL.glPopMatrix();
@@ -653,53 +653,53 @@ namespace LorviRen.Base
 
 		private void DrawZeroPoint()
 		{
-			double num = 0.2 / ((double)this.zoomFactor / 100.0);
+			double size = 0.2 / (this.zoomFactor / 100.0);
 			this.zeroPointColor.Apply();
-			OpenGL.glBegin(1u);
+			OpenGL.glBegin(OpenGL.GL_LINES);
 			switch (this.drawPlane)
 			{
 				case DrawingPlane.X:
-					OpenGL.glVertex3d(this.drawPlaneOrientation, -num, 0);
-					OpenGL.glVertex3d(this.drawPlaneOrientation, num, 0);
-					OpenGL.glVertex3d(this.drawPlaneOrientation, 0, -num);
-					OpenGL.glVertex3d(this.drawPlaneOrientation, 0, num);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, -size, 0);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, size, 0);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, 0, -size);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, 0, size);
 					break;
 				case DrawingPlane.Y:
-					OpenGL.glVertex3d(-num, this.drawPlaneOrientation, 0);
-					OpenGL.glVertex3d( num, this.drawPlaneOrientation, 0);
-					OpenGL.glVertex3d(0, this.drawPlaneOrientation, -num);
-					OpenGL.glVertex3d(0, this.drawPlaneOrientation,  num);
+					OpenGL.glVertex3d(-size, this.drawPlaneOrientation, 0);
+					OpenGL.glVertex3d( size, this.drawPlaneOrientation, 0);
+					OpenGL.glVertex3d(0, this.drawPlaneOrientation, -size);
+					OpenGL.glVertex3d(0, this.drawPlaneOrientation,  size);
 					break;
 				case DrawingPlane.Z:
-					OpenGL.glVertex3d(-num,   0, this.drawPlaneOrientation);
-					OpenGL.glVertex3d( num,   0, this.drawPlaneOrientation);
-					OpenGL.glVertex3d(   0, -num, this.drawPlaneOrientation);
-					OpenGL.glVertex3d(   0,  num, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(-size,   0, this.drawPlaneOrientation);
+					OpenGL.glVertex3d( size,   0, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(   0, -size, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(   0,  size, this.drawPlaneOrientation);
 					break;
 			}
 			OpenGL.glEnd();
 
-			OpenGL.glBegin(2u);
-			num /= 4.0;
+			OpenGL.glBegin(OpenGL.GL_LINE_LOOP);
+			size /= 4.0;
 			switch (this.drawPlane)
 			{
 				case DrawingPlane.X:
-					OpenGL.glVertex3d(this.drawPlaneOrientation, num, num);
-					OpenGL.glVertex3d(this.drawPlaneOrientation, -num, num);
-					OpenGL.glVertex3d(this.drawPlaneOrientation, -num, -num);
-					OpenGL.glVertex3d(this.drawPlaneOrientation, num, -num);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, size, size);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, -size, size);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, -size, -size);
+					OpenGL.glVertex3d(this.drawPlaneOrientation, size, -size);
 					break;
 				case DrawingPlane.Y:
-					OpenGL.glVertex3d(num, this.drawPlaneOrientation, num);
-					OpenGL.glVertex3d(-num, this.drawPlaneOrientation, num);
-					OpenGL.glVertex3d(-num, this.drawPlaneOrientation, -num);
-					OpenGL.glVertex3d(num, this.drawPlaneOrientation, -num);
+					OpenGL.glVertex3d(size, this.drawPlaneOrientation, size);
+					OpenGL.glVertex3d(-size, this.drawPlaneOrientation, size);
+					OpenGL.glVertex3d(-size, this.drawPlaneOrientation, -size);
+					OpenGL.glVertex3d(size, this.drawPlaneOrientation, -size);
 					break;
 				case DrawingPlane.Z:
-					OpenGL.glVertex3d(num, num, this.drawPlaneOrientation);
-					OpenGL.glVertex3d(-num, num, this.drawPlaneOrientation);
-					OpenGL.glVertex3d(-num, -num, this.drawPlaneOrientation);
-					OpenGL.glVertex3d(num, -num, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(size, size, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(-size, size, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(-size, -size, this.drawPlaneOrientation);
+					OpenGL.glVertex3d(size, -size, this.drawPlaneOrientation);
 					break;
 			}
 			OpenGL.glEnd();
@@ -708,7 +708,7 @@ namespace LorviRen.Base
 		private void DrawWorld()
 		{
 			int[] vp = new int[4];
-			GL.glGetIntegerv(2978u, vp);
+			GL.glGetIntegerv(OpenGL.GL_VIEWPORT, vp);
 
 			double x = -(vp[2] - vp[0])/100.0/2.0 + 0.5 + 0.2;
 			double y = -(vp[3] - vp[1])/100.0/2.0 + 0.5 + 0.2;
@@ -738,40 +738,40 @@ namespace LorviRen.Base
 				this.dlWorld.CreateList();
 				this.dlWorld.CompileAndExecute();
 				OpenGL.glTranslated(-0.25, -0.25, -0.25);
-				GLUquadric quadratic = GLU.gluNewQuadric();
-				GLU.gluQuadricNormals(quadratic, GLU.GLU_SMOOTH);
+				GLUquadric quadric = GLU.gluNewQuadric();
+				GLU.gluQuadricNormals(quadric, GLU.GLU_SMOOTH);
 
 				OpenGL.glColor3d(1, 1, 0);
-				GLU.gluSphere(quadratic, 0.04, 18, 9);
+				GLU.gluSphere(quadric, 0.04, 18, 9);
 				OpenGL.glPushMatrix();
 				OpenGL.glColor3d(0.5, 0.5, 0.5);
-				GLU.gluCylinder(quadratic, 0.02, 0.02, 0.5, 18, 3);
+				GLU.gluCylinder(quadric, 0.02, 0.02, 0.5, 18, 3);
 				OpenGL.glRotated(90, 0, 1, 0);
-				GLU.gluCylinder(quadratic, 0.02, 0.02, 0.5, 18, 3);
+				GLU.gluCylinder(quadric, 0.02, 0.02, 0.5, 18, 3);
 				OpenGL.glRotated(270, 1, 0, 0);
-				GLU.gluCylinder(quadratic, 0.02, 0.02, 0.5, 18, 3);
+				GLU.gluCylinder(quadric, 0.02, 0.02, 0.5, 18, 3);
 				OpenGL.glPopMatrix();
 				OpenGL.glColor3d(1, 0, 0);
 				OpenGL.glPushMatrix();
 				OpenGL.glTranslated(0, 0, 0.5);
-				GLU.gluCylinder(quadratic, 0.04, 0, 0.1, 18, 3);
-				GLU.gluDisk(quadratic, 0, 0.04, 18, 1);
+				GLU.gluCylinder(quadric, 0.04, 0, 0.1, 18, 3);
+				GLU.gluDisk(quadric, 0, 0.04, 18, 1);
 				OpenGL.glPopMatrix();
 				OpenGL.glColor3d(0, 1, 0);
 				OpenGL.glPushMatrix();
 				OpenGL.glTranslated(0, 0.5, 0);
 				OpenGL.glRotated(270, 1, 0, 0);
-				GLU.gluCylinder(quadratic, 0.04, 0, 0.1, 18, 3);
-				GLU.gluDisk(quadratic, 0, 0.04, 18, 1);
+				GLU.gluCylinder(quadric, 0.04, 0, 0.1, 18, 3);
+				GLU.gluDisk(quadric, 0, 0.04, 18, 1);
 				OpenGL.glPopMatrix();
 				OpenGL.glColor3d(0, 0, 1);
 				OpenGL.glPushMatrix();
 				OpenGL.glTranslated(0.5, 0, 0);
 				OpenGL.glRotated(90, 0, 1, 0);
-				GLU.gluCylinder(quadratic, 0.04, 0, 0.1, 18, 3);
-				GLU.gluDisk(quadratic, 0, 0.04, 18, 1);
+				GLU.gluCylinder(quadric, 0.04, 0, 0.1, 18, 3);
+				GLU.gluDisk(quadric, 0, 0.04, 18, 1);
 				OpenGL.glPopMatrix();
-				GLU.gluDeleteQuadric(quadratic);
+				GLU.gluDeleteQuadric(quadric);
 				OpenGL.glPushMatrix();
 				switch (this.drawPlane)
 				{
@@ -783,7 +783,7 @@ namespace LorviRen.Base
 						break;
 				}
 				OpenGL.glColor3d(0.3, 0.3, 0.3);
-				OpenGL.glBegin(1u);
+				OpenGL.glBegin(OpenGL.GL_LINES);
 				for (double i = 0; i <= 0.5; i += 0.1)
 				{
 					OpenGL.glVertex3d(i, 0, 0);
@@ -804,11 +804,11 @@ namespace LorviRen.Base
 
 		public void DrawMousePos(Position V)
 		{
-			OpenGL.glPushAttrib(1048575u);
-			OpenGL.glDisable(2896u);
-			OpenGL.glDisable(2929u);
+			OpenGL.glPushAttrib(OpenGL.GL_ALL_ATTRIB_BITS);
+			OpenGL.glDisable(OpenGL.GL_LIGHTING);
+			OpenGL.glDisable(OpenGL.GL_DEPTH_TEST);
 			this.mouseCursorColor.Apply();
-			OpenGL.glBegin(1u);
+			OpenGL.glBegin(OpenGL.GL_LINES);
 			if (this.drawPlane != DrawingPlane.Z)
 			{
 				OpenGL.glVertex3d(V.X, V.Y, this.range.Point1.Z);
@@ -827,7 +827,7 @@ namespace LorviRen.Base
 			OpenGL.glEnd();
 			OpenGL.glPopAttrib();
 			this.drawPlaneColor.Apply();
-			OpenGL.glBegin(9u);
+			OpenGL.glBegin(OpenGL.GL_POLYGON);
 			switch (this.drawPlane)
 			{
 				case DrawingPlane.X:
@@ -854,25 +854,25 @@ namespace LorviRen.Base
 
 		public void ReInitContext()
 		{
-			OpenGL.glMatrixMode(5889u);
+			OpenGL.glMatrixMode(OpenGL.GL_PROJECTION);
 			OpenGL.glLoadIdentity();
 			this.SetPerspective();
-			OpenGL.glMatrixMode(5888u);
+			OpenGL.glMatrixMode(OpenGL.GL_MODELVIEW);
 			OpenGL.glLoadIdentity();
 		}
 
 		private void SetPerspective()
 		{
 			int[] vp = new int[4];
-			GL.glGetIntegerv(2978u, vp);
-			int num = vp[2] - vp[0];
-			int num2 = vp[3] - vp[1];
-			if (num == 0 || num2 == 0)
+			GL.glGetIntegerv(OpenGL.GL_VIEWPORT, vp);
+			int width = vp[2] - vp[0];
+			int height = vp[3] - vp[1];
+			if (width == 0 || height == 0)
 			{
 				return;
 			}
-			double wH = (double)num / 100.0;
-			double wV = (double)num2 / 100.0;
+			double wH = width / 100.0;
+			double wV = height / 100.0;
 			switch (this.Mode)
 			{
 				case DrawingMode.projection_3D:
@@ -896,17 +896,17 @@ namespace LorviRen.Base
 
 		public ISymbol Hit(int x, int y, bool multiselect, bool changeSelection, int Xsensitive, int Ysensitive, bool SelectAllHits)
 		{
-			SymbolHit[] array = this.GLHit(x, y, Xsensitive, Ysensitive);
+			SymbolHit[] hits = this.GLHit(x, y, Xsensitive, Ysensitive);
 			ISymbol symbol = null;
-			double num = 1000.0;
-			for (int i = 0; i < array.Length; i++)
+			double nearestZ = 1000.0;
+			for (int i = 0; i < hits.Length; i++)
 			{
-				if (array[i].Z1 < num && array[i].Names.Length != 0)
+				if (hits[i].Z1 < nearestZ && hits[i].Names.Length != 0)
 				{
-					num = array[i].Z1;
-					if (array[i].Names.Length != 0)
+					nearestZ = hits[i].Z1;
+					if (hits[i].Names.Length != 0)
 					{
-						symbol = (ISymbol)this.Items[(int)array[i].Names[0]];
+						symbol = (ISymbol)this.Items[(int)hits[i].Names[0]];
 					}
 				}
 			}
@@ -919,11 +919,11 @@ namespace LorviRen.Base
 						this.Items.ClearSelection();
 						if (SelectAllHits)
 						{
-							for (int j = 0; j < array.Length; j++)
+							for (int j = 0; j < hits.Length; j++)
 							{
-								if (array[j].Names.Length != 0)
+								if (hits[j].Names.Length != 0)
 								{
-									((ISymbol)this.Items[(int)array[j].Names[0]]).Selected = true;
+									((ISymbol)this.Items[(int)hits[j].Names[0]]).Selected = true;
 								}
 							}
 						}
@@ -940,11 +940,11 @@ namespace LorviRen.Base
 				{
 					if (SelectAllHits)
 					{
-						for (int j = 0; j < array.Length; j++)
+						for (int j = 0; j < hits.Length; j++)
 						{
-							if (array[j].Names.Length != 0)
+							if (hits[j].Names.Length != 0)
 							{
-								((ISymbol)this.Items[(int)array[j].Names[0]]).Selected = true;
+								((ISymbol)this.Items[(int)hits[j].Names[0]]).Selected = true;
 							}
 						}
 					}
@@ -963,58 +963,56 @@ namespace LorviRen.Base
 
 		private SymbolHit[] GLHit(int x, int y, int Xsensitive, int Ysensitive)
 		{
-			uint[] array = new uint[65536];
-			int num;
+			uint[] buffer = new uint[65536];
 			int[] vp = new int[4];
-			GL.glGetIntegerv(2978u, vp);
-			GL.glSelectBuffer(array.Length, array);
-			OpenGL.glRenderMode(7170u);
+			GL.glGetIntegerv(OpenGL.GL_VIEWPORT, vp);
+			GL.glSelectBuffer(buffer.Length, buffer);
+			OpenGL.glRenderMode(OpenGL.GL_SELECT);
 			OpenGL.glInitNames();
-			OpenGL.glMatrixMode(5889u);
+			OpenGL.glMatrixMode(OpenGL.GL_PROJECTION);
 			OpenGL.glPushMatrix();
 			OpenGL.glLoadIdentity();
-			int num2 = vp[3] - y;
-			GL.gluPickMatrix(x, num2, Xsensitive, Ysensitive, vp);
+			GL.gluPickMatrix(x, vp[3] - y, Xsensitive, Ysensitive, vp);
 			this.SetPerspective();
 			this.Draw(true, this);
-			OpenGL.glMatrixMode(5889u);
+			OpenGL.glMatrixMode(OpenGL.GL_PROJECTION);
 			OpenGL.glPopMatrix();
 			OpenGL.glFlush();
-			num = OpenGL.glRenderMode(7168u);
-			SymbolHit[] array2 = new SymbolHit[num];
-			int num3 = -1;
-			for (int i = 0; i < num; i++)
+			int hitCount = OpenGL.glRenderMode(OpenGL.GL_RENDER);
+			SymbolHit[] hits = new SymbolHit[hitCount];
+			int index = -1;
+			for (int i = 0; i < hitCount; i++)
 			{
 				SymbolHit symbolHit = new SymbolHit();
-				num3++;
-				uint num4 = array[num3];
-				num3++;
-				symbolHit.Z1 = array[num3] / 2147483647.0;
-				num3++;
-				symbolHit.Z2 = array[num3] / 2147483647.0;
-				uint[] array3 = new uint[num4];
-				for (int j = 0; (long)j < (long)((ulong)num4); j++)
+				index++;
+				uint nameCount = buffer[index];
+				index++;
+				symbolHit.Z1 = buffer[index] / 2147483647.0;
+				index++;
+				symbolHit.Z2 = buffer[index] / 2147483647.0;
+				uint[] names = new uint[nameCount];
+				for (int j = 0; j < nameCount; j++)
 				{
-					num3++;
-					array3[j] = array[num3];
+					index++;
+					names[j] = buffer[index];
 				}
-				symbolHit.Names = array3;
-				array2[i] = symbolHit;
+				symbolHit.Names = names;
+				hits[i] = symbolHit;
 			}
-			return array2;
+			return hits;
 		}
 
 		public void InitContext()
 		{
-			OpenGL.glShadeModel(7425u);
+			OpenGL.glShadeModel(OpenGL.GL_SMOOTH);
 			OpenGL.glClearDepth(1.0);
-			OpenGL.glEnable(2929u);
-			OpenGL.glDepthFunc(515u);
-			OpenGL.glHint(3152u, 4354u);
-			OpenGL.glEnable(3042u);
-			OpenGL.glBlendFunc(770u, 771u);
-			OpenGL.glPolygonMode(1032u, 6914u);
-			OpenGL.glEnable(2977u);
+			OpenGL.glEnable(OpenGL.GL_DEPTH_TEST);
+			OpenGL.glDepthFunc(OpenGL.GL_LEQUAL);
+			OpenGL.glHint(OpenGL.GL_PERSPECTIVE_CORRECTION_HINT, OpenGL.GL_NICEST);
+			OpenGL.glEnable(OpenGL.GL_BLEND);
+			OpenGL.glBlendFunc(OpenGL.GL_SRC_ALPHA, OpenGL.GL_ONE_MINUS_SRC_ALPHA);
+			OpenGL.glPolygonMode(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_FILL);
+			OpenGL.glEnable(OpenGL.GL_NORMALIZE);
 			float[] ambient = new float[]
 			{
 				0.5f,
@@ -1043,75 +1041,75 @@ namespace LorviRen.Base
 				10f,
 				1f
 			};
-			GL.glLightfv(16384u, 4608u, ambient);
-			GL.glLightfv(16384u, 4609u, diffuse);
-			GL.glLightfv(16384u, 4610u, specular);
-			GL.glLightfv(16384u, 4611u, position);
-			OpenGL.glEnable(16384u);
-			OpenGL.glEnable(2903u);
-			OpenGL.glColorMaterial(1032u, 5634u);
+			GL.glLightfv(OpenGL.GL_LIGHT0, OpenGL.GL_AMBIENT, ambient);
+			GL.glLightfv(OpenGL.GL_LIGHT0, OpenGL.GL_DIFFUSE, diffuse);
+			GL.glLightfv(OpenGL.GL_LIGHT0, OpenGL.GL_SPECULAR, specular);
+			GL.glLightfv(OpenGL.GL_LIGHT0, OpenGL.GL_POSITION, position);
+			OpenGL.glEnable(OpenGL.GL_LIGHT0);
+			OpenGL.glEnable(OpenGL.GL_COLOR_MATERIAL);
+			OpenGL.glColorMaterial(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_AMBIENT_AND_DIFFUSE);
 		}
 
 		public Position ScreenToWorld(int x, int y, double z, bool lockVertex, bool lockToPlane)
 		{
-			int[] array = new int[4];
-			double[] array2 = new double[16];
-			double[] array3 = new double[16];
-			GL.glGetIntegerv(2978u, array);
-			GL.glGetDoublev(2982u, array2);
-			GL.glGetDoublev(2983u, array3);
-			int num = array[3] - y - 1;
-			double num2 = 1.0 / (this.range.Point2.Z - this.range.Point1.Z);
-			double num3;
-			double num4;
-			double num5;
-			GL.gluUnProject(x, num, 0.5 + z * num2, array2, array3, array, out num3, out num4, out num5);
-			Position position = new Position(num3, num4, num5);
-			GL.gluUnProject(x, num, 0.5 + (z + 10.0) * num2, array2, array3, array, out num3, out num4, out num5);
-			Position position2 = new Position(num3, num4, num5);
+			int[] viewport = new int[4];
+			double[] modelview = new double[16];
+			double[] projection = new double[16];
+			GL.glGetIntegerv(OpenGL.GL_VIEWPORT, viewport);
+			GL.glGetDoublev(OpenGL.GL_MODELVIEW_MATRIX, modelview);
+			GL.glGetDoublev(OpenGL.GL_PROJECTION_MATRIX, projection);
+			int winY = viewport[3] - y - 1;
+			double depthScale = 1.0 / (this.range.Point2.Z - this.range.Point1.Z);
+			double worldX;
+			double worldY;
+			double worldZ;
+			GL.gluUnProject(x, winY, 0.5 + z * depthScale, modelview, projection, viewport, out worldX, out worldY, out worldZ);
+			Position position = new Position(worldX, worldY, worldZ);
+			GL.gluUnProject(x, winY, 0.5 + (z + 10.0) * depthScale, modelview, projection, viewport, out worldX, out worldY, out worldZ);
+			Position deeperPosition = new Position(worldX, worldY, worldZ);
 			if (lockToPlane)
 			{
-				double num6 = position.Z - position2.Z;
-				double num7 = position.Y - position2.Y;
-				double num8 = position.X - position2.X;
-				double num9 = 0.0;
-				bool flag = true;
+				double dz = position.Z - deeperPosition.Z;
+				double dy = position.Y - deeperPosition.Y;
+				double dx = position.X - deeperPosition.X;
+				double factor = 0.0;
+				bool crossesPlane = true;
 				switch (this.drawPlane)
 				{
 					case DrawingPlane.X:
-						if (num8 != 0.0)
+						if (dx != 0.0)
 						{
-							num9 = (position.X - this.DrawPlaneOrientation)/num8;
+							factor = (position.X - this.DrawPlaneOrientation)/dx;
 						}
 						else
 						{
-							flag = false;
+							crossesPlane = false;
 						}
 						break;
 					case DrawingPlane.Y:
-						if (num7 != 0.0)
+						if (dy != 0.0)
 						{
-							num9 = (position.Y - this.DrawPlaneOrientation) / num7;
+							factor = (position.Y - this.DrawPlaneOrientation) / dy;
 						}
 						else
 						{
-							flag = false;
+							crossesPlane = false;
 						}
 						break;
 					case DrawingPlane.Z:
-						if (num6 != 0.0)
+						if (dz != 0.0)
 						{
-							num9 = (position.Z - this.DrawPlaneOrientation) / num6;
+							factor = (position.Z - this.DrawPlaneOrientation) / dz;
 						}
 						else
 						{
-							flag = false;
+							crossesPlane = false;
 						}
 						break;
 				}
-				if (flag)
+				if (crossesPlane)
 				{
-					position = new Position(position.X - num8*num9, position.Y - num7*num9, position.Z - num6*num9);
+					position = new Position(position.X - dx*factor, position.Y - dy*factor, position.Z - dz*factor);
 				}
 				else
 				{
@@ -1147,14 +1145,14 @@ namespace LorviRen.Base
 			}
 			if (this.objectLock)
 			{
-				double num = V.distance(vertex);
-				foreach (Vertex vertex2 in this.ConnectionPoints)
+				double distance = V.distance(vertex);
+				foreach (Vertex point in this.connectionPoints)
 				{
-					double num2 = V.distance(vertex2);
-					if (num2 < num)
+					double pointDistance = V.distance(point);
+					if (pointDistance < distance)
 					{
-						vertex = vertex2;
-						num = num2;
+						vertex = point;
+						distance = pointDistance;
 					}
 				}
 			}
@@ -1220,9 +1218,9 @@ namespace LorviRen.Base
 			this.items.ParentDrawing = this;
 			this.items.SymbolChange += new System.EventHandler(this.EvSymbolsChange);
 			this.items.SelectionChange += new System.EventHandler(this.EvSelectionChange);
-			foreach (object current in this.items)
+			foreach (ISymbol symbol in this.items)
 			{
-				((ISymbol)current).LayerID = this.layers.ActiveLayer.Id;
+				symbol.LayerID = this.layers.ActiveLayer.Id;
 			}
 			this.layers.DestroyLists();
 			this.OnSymbolsChange();
@@ -1271,18 +1269,18 @@ namespace LorviRen.Base
 				ArrayList arrayList = (ArrayList)dataObject.GetData(DataFormats.GetFormat(typeof(ArrayList).FullName).Name);
 				if (arrayList != null)
 				{
-					double num = 100.0/zoomFactor;
+					double offset = 100.0/zoomFactor;
 					Vertex vertex = new Vertex(0,0,0);
 					switch (drawPlane)
 					{
 						case DrawingPlane.X:
-							vertex = new Vertex(0, num, num);
+							vertex = new Vertex(0, offset, offset);
 							break;
 						case DrawingPlane.Y:
-							vertex = new Vertex(num, 0, num);
+							vertex = new Vertex(offset, 0, offset);
 							break;
 						case DrawingPlane.Z:
-							vertex = new Vertex(num, num, 0);
+							vertex = new Vertex(offset, offset, 0);
 							break;
 					}
 					vertex = LockVertex(vertex);

@@ -170,7 +170,7 @@ namespace LorviRen.Base
 			this.readOnly = si.GetBoolean("readOnly");
 			this.color = (Color)si.GetValue("color", typeof(Color));
 			this.lineStripple = (LineStripple)si.GetValue("lineStripple", typeof(LineStripple));
-			this.lineWidth = (float)si.GetSingle("lineWidth");
+			this.lineWidth = si.GetSingle("lineWidth");
 		}
 
 		/// <summary>

@@ -74,7 +74,7 @@ namespace LorviRen.Base
 			this.layers = (ArrayList)si.GetValue("layers", typeof(ArrayList));
 			// Layer handlers are attached in OnDeserialization; until then layer changes do not
 			// reach this collection.
-			this.activeLayerIndex = (int)si.GetInt32("activeLayerIndex");
+			this.activeLayerIndex = si.GetInt32("activeLayerIndex");
 		}
 
 		/// <summary>

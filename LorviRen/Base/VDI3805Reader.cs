@@ -45,9 +45,9 @@ namespace LorviRen.Base
 				if (Args[0] != "970.02") continue; // wrong Version.
 				// Positions and sizes are divided by 1000, so 2500 becomes 2.5; the two rotation
 				// vectors are taken unscaled.
-				double x = (double)(System.Double.Parse(Args[4],ci)) / 1000;
-				double y = (double)(System.Double.Parse(Args[5],ci)) / 1000;
-				double z = (double)(System.Double.Parse(Args[6],ci)) / 1000;
+				double x = System.Double.Parse(Args[4],ci) / 1000;
+				double y = System.Double.Parse(Args[5],ci) / 1000;
+				double z = System.Double.Parse(Args[6],ci) / 1000;
 				Vertex a = new Vertex(System.Double.Parse(Args[7],ci),
 									System.Double.Parse(Args[8],ci),
 									System.Double.Parse(Args[9],ci));

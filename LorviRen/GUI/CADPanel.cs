@@ -102,7 +102,7 @@ namespace LorviRen.GUI
 			OpenGL.glViewport(0, 0, this.Width, this.Height);
 			if (this.drawing == null)
 			{
-				OpenGL.glClear(16640u);
+				OpenGL.glClear(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT);
 				return;
 			}
 			this.drawing.ReInitContext();
