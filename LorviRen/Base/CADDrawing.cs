@@ -528,10 +528,9 @@ namespace LorviRen.Base
 
 		private void EvSymbolsChange(object sender, System.EventArgs e)
 		{
-			if (sender != null && sender is LorviRen.Symbols.BaseSymbol &&
-				this.layers[((LorviRen.Symbols.BaseSymbol)sender).LayerID] != null)
+			if (sender is BaseSymbol && this.layers[((BaseSymbol)sender).LayerID] != null)
 			{
-				this.layers[((LorviRen.Symbols.BaseSymbol)sender).LayerID].DisplayList.DestroyList();
+				this.layers[((BaseSymbol)sender).LayerID].DisplayList.DestroyList();
 			}
 			else
 			{
